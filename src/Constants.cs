@@ -63,5 +63,10 @@ public class Constants  {
 	/// </summary>
 	public const int TIME_GAME_MODE = 1;
 	public const int TIMING_GAME_MODE = 2;
+
+	/// <summary>
+	/// The game mode TitleManager stores: 1 is story mode.
+	/// </summary>
+	public enum GameMode { STROY_MODE = 1 }
 	
 }

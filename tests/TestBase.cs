@@ -1,0 +1,26 @@
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>Each test starts from a fresh player: a reset engine and no game singletons.</summary>
+public abstract class TestBase
+{
+	protected TestBase()
+	{
+		Engine.Reset();
+		foreach (var type in new[] { typeof(Singleton<UserDataManager>), typeof(Singleton<VolumeController>) })
+			type.GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+	}
+
+	protected static UserDataManager User { get { return Singleton<UserDataManager>.Instance; } }
+
+	/// <summary>Registers the scene's builder, loads it and runs its first frame.</summary>
+	protected static void Load(string scene, System.Action build)
+	{
+		Engine.scenes[scene] = build;
+		Application.LoadLevel(scene);
+		Engine.Frame();
+	}
+}
