@@ -154,7 +154,7 @@ namespace UnityEngine
 		}
 		public T GetStatic<T>(string fieldName)
 		{
-			if (className == "java/util/Locale" && fieldName == "US") return (T)(object)new AndroidJavaObject(new CultureInfo("en-US"));
+			if (className == "java/util/Locale" && fieldName == "US") return (T)(object)new AndroidJavaObject(CultureInfo.InvariantCulture);
 			throw new NotSupportedException(className + "." + fieldName);
 		}
 	}
