@@ -6,6 +6,7 @@ public class MenuTests : TestBase
 	[Fact]
 	public void StoryMapFirstRunOpensOnlyTheFirstStage()
 	{
+		User.isSound = true;
 		StageSelector map = null;
 		Load("StroyMode", () => map = Scenes.StoryMode());
 		Engine.Frame();
