@@ -363,7 +363,8 @@ public class ResultSceneManager : MonoBehaviour
 				// zero; 12.9 is stored as 12.
 				Singleton<UserDataManager>.Instance.SetIntAtPlayerPrefs(Constants.PlayerPrefKeys.GAME_GRADE_08, (int)Singleton<UserDataManager>.Instance.gameTime );
 			}else{
-				if(gameGrade08 < (int)Singleton<UserDataManager>.Instance.gameTime){
+				// Fewer seconds is better, so the smaller time is kept; a stored 1 means never played.
+				if(gameGrade08 == 1 || gameGrade08 > (int)Singleton<UserDataManager>.Instance.gameTime){
 					Singleton<UserDataManager>.Instance.SetIntAtPlayerPrefs(Constants.PlayerPrefKeys.GAME_GRADE_08, (int)Singleton<UserDataManager>.Instance.gameTime );
 				}
 			}
