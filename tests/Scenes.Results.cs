@@ -54,3 +54,15 @@ public static partial class Scenes
 		return manager;
 	}
 }
+
+public static partial class Scenes
+{
+	public static LoginSceneManager Login()
+	{
+		var manager = Add<LoginSceneManager>("LoginSceneManager");
+		manager.facebookButton = Button("facebookButton", manager, "FacebookLogIn").AddComponent<UIButton>();
+		manager.myTexture = Add<UITexture>("myTexture");
+		Button("challengeButton", manager, "onChallengeClicked");
+		return manager;
+	}
+}
