@@ -1,0 +1,136 @@
+using System.Reflection;
+using UnityEngine;
+
+public static partial class Scenes
+{
+	/// <summary>Gives every public GameObject, widget or engine-component field of the script that
+	/// the builder left empty an object of its own, named after the field.</summary>
+	public static T Fill<T>(T script) where T : Component
+	{
+		foreach (var field in script.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
+		{
+			if (field.GetValue(script) != null) continue;
+			var type = field.FieldType;
+			if (type == typeof(GameObject)) field.SetValue(script, Obj(field.Name));
+			else if (typeof(Component).IsAssignableFrom(type) && type.Assembly == typeof(UIWidget).Assembly)
+			{
+				var component = Obj(field.Name).AddComponent(type);
+				if (component is UISlider slider) slider.foregroundWidget = Add<UISprite>("foreground", slider.gameObject);
+				field.SetValue(script, component);
+			}
+		}
+		return script;
+	}
+
+	/// <summary>The in-game overlay on the manager's own object, with every widget it names.</summary>
+	public static GameUiManager Ui(GameObject host)
+	{
+		var ui = Fill(host.AddComponent<GameUiManager>());
+		ui.feverBtnBg.AddComponent<UIWidget>();
+		ui.feverBtnBg.SetActive(false);
+		return ui;
+	}
+
+	/// <summary>The finish button prefab: children Button (with a UIButtonMessage), Border, FinishLamp, FeverLight.</summary>
+	public static GameObject FinishButtonPrefab(GameObject prefabs)
+	{
+		var root = Obj("FinishButton", prefabs);
+		Button("Button", null, null, root);
+		foreach (var name in new[] { "Border", "FinishLamp", "FeverLight" }) Add<UISprite>(name, root);
+		return root;
+	}
+
+	/// <summary>The Red, Yellow and Blue buttons in a row, wired to the manager's handlers.</summary>
+	public static GameObject ButtonRow(MonoBehaviour target, string red, string yellow, string blue)
+	{
+		var row = Obj("ButtonRow");
+		Button("Red", target, red, row);
+		Button("Yellow", target, yellow, row);
+		Button("Blue", target, blue, row);
+		return row;
+	}
+
+	public static Camera MainCamera()
+	{
+		var camera = Add<Camera>("Main Camera");
+		camera.tag = "MainCamera";
+		return camera;
+	}
+
+	public static float[] Grades(params float[] mins) { return mins; }
+
+	public static GameManagerSkewer Skewer()
+	{
+		MainCamera();
+		var prefabs = Prefabs();
+		var host = Obj("GameManager");
+		Ui(host);
+		var manager = host.AddComponent<GameManagerSkewer>();
+		manager.sceneAudioController = Audio("BUTTON", "FINISH", "ANSWER", "FAIL", "NUMBER", "SUCCESS", "WRONG_ANSWER", "BG", "FEVER", "FINISHBG", "FINISH_SUCCESS", "FINISH_FAIL", "FINISH_MOVE");
+		manager.gradeMinScores = Grades(60, 50, 40, 30, 20, 10);
+		manager.arraySet = new GameObject[2];
+		for (int i = 0; i < 2; i++)
+		{
+			var set = Obj("Set" + i, prefabs);
+			set.tag = "ObjectSet";
+			foreach (var name in new[] { "HotdogA", "HotdogB", "HotdogC", "HotdogD", "HotdogE" })
+				Add<SpriteRenderer>(name, set).gameObject.AddComponent<Collider2D>();
+			manager.arraySet[i] = set;
+		}
+		manager.arrayDummys = new GameObject[0];
+		manager.finishHotDog = Obj("Full_hotdog", prefabs);
+		manager.finishHotDog.AddComponent<SpriteRenderer>();
+		manager.finishHotDog.AddComponent<Collider2D>();
+		manager.finishButtonPrefab = FinishButtonPrefab(prefabs);
+		manager.buttonPrefab = ButtonRow(manager, "RedButtonClick", "YellowButtonClick", "BlueButtonClick");
+
+		var barObject = Obj("Bar");
+		barObject.AddComponent<Collider2D>();
+		Ui(barObject);
+		var bar = barObject.AddComponent<Bar>();
+		bar.manager = manager;
+		bar.gradeMinScores = manager.gradeMinScores;
+		bar.sceneAudioController = Audio("ANSWER", "FAIL", "NUMBER", "SUCCESS", "WRONG_ANSWER", "FINISH_SUCCESS", "FINISH_FAIL");
+		bar.particle = Particle(prefabs);
+		bar.labelCatch = Add<UILabel>("labelCatch", prefabs);
+		bar.bonusCatch = Obj("bonusCatch");
+		Add<UILabel>("bonusLabel", bar.bonusCatch);
+		Add<UISprite>("bonusPts", bar.bonusCatch);
+		bar.arrayHotdogs = new GameObject[7];
+		for (int i = 0; i < 7; i++)
+		{
+			bar.arrayHotdogs[i] = Obj("hotdog" + i, null, false);
+			bar.arrayHotdogs[i].AddComponent<SpriteRenderer>();
+		}
+		Fill(bar);
+		manager.barForScore = bar;
+		Fill(manager);
+		var check = Add<Collider2D>("BarCheck");
+		check.gameObject.layer = LayerMask.NameToLayer("BarCheck");
+		return manager;
+	}
+
+	public static TitleManagerSkewer SkewerIntro()
+	{
+		var fader = Fill(Add<FadeManager>("FadeManager", null, false));
+		fader.linkBG.SetActive(false);
+		fader.explainBG.SetActive(false);
+		fader.fadeIn.SetActive(false);
+		var title = Add<TitleManagerSkewer>("TitleManagerSkewer");
+		title.fadeManager = fader.gameObject;
+		title.titleA = Add<UILabel>("titleA", null, false);
+		title.titleB = Add<UILabel>("titleB", null, false);
+		title.titleC = Add<UILabel>("titleC", null, false);
+		var second = Add<FadeManager>("SecondFadeManager", null, false);
+		second.fadeIn = fader.fadeIn; second.fadeOut = fader.fadeOut;
+		second.titleBG = fader.titleBG; second.linkBG = fader.linkBG; second.explainBG = fader.explainBG;
+		var link = Add<ExplainLinkManagerSkewer>("ExplainLinkManagerSkewer", fader.linkBG);
+		link.fadeManager = fader.gameObject;
+		link.secondFadeManager = second;
+		var explain = Fill(Add<ExplainManager>("ExplainManager", fader.explainBG));
+		foreach (var set in new[] { explain.centerSet, explain.leftSet, explain.rightSet }) set.SetActive(false);
+		foreach (var button in new[] { explain.cButton, explain.lButton, explain.rButton }) button.AddComponent<Animation>();
+		explain.Bar.transform.position = new Vector3(0, -3, 0);
+		return title;
+	}
+}
