@@ -656,6 +656,7 @@ public class GameManagerOdang : MonoBehaviour
 		// The combo left over from the last drop is banked, since no later miss or timeout will do
 		// it.
 		scoreCount += GetComboToScore(comboCount);	//찌꺼기 점수 합침
+		comboCount = 0;
 		
 		labelScore.enabled = false;
 		scoreBG.enabled = false;

@@ -134,3 +134,49 @@ public static partial class Scenes
 		return title;
 	}
 }
+
+public static partial class Scenes
+{
+	public static GameManagerOdang Odang()
+	{
+		MainCamera();
+		var prefabs = Prefabs();
+		var host = Obj("GameManager");
+		Ui(host);
+		var manager = host.AddComponent<GameManagerOdang>();
+		manager.sceneAudioController = Audio("BUTTON", "FINSIH", "ANSWER", "FAIL", "FINGER", "DROP", "WRONG_ANSWER", "BG", "FEVER", "FINISHBG", "FINISH_SUCCESS", "FINISH_FAIL", "FINISH_MOVE");
+		manager.gradeMinScores = Grades(30, 25, 20, 15, 10, 5);
+		manager.bgPrefab = Obj("bg", prefabs);
+		manager.bgPrefab.AddComponent<SpriteRenderer>();
+		foreach (var name in new[] { "Fever_Left", "Fever_Right", "fever_effect_Star", "Fever_Star", "Left_heart", "Right_heart", "rolypoly_cracker_mountain", "Score_BG" })
+			Add<SpriteRenderer>(name, manager.bgPrefab);
+		GameObject Finger(string name)
+		{
+			var finger = Obj(name);
+			finger.AddComponent<Animator>();
+			finger.AddComponent<Collider2D>();
+			finger.AddComponent<Finger>().gameManager = manager;
+			return finger;
+		}
+		manager.gameObjectLeftFinger = Finger("LeftFinger");
+		manager.gameObjectRightFinger = Finger("RightFinger");
+		manager.gameObjectMiddleFinger = Finger("MiddleFinger");
+		manager.gameObjectMiddleFinger.tag = "middle";
+		foreach (var name in new[] { "Oden", "FinishOden" })
+		{
+			var snack = Obj(name, prefabs);
+			snack.AddComponent<Rigidbody2D>();
+			snack.AddComponent<Collider2D>();
+		}
+		manager.gameObjectOden = prefabs.transform.Find("Oden").gameObject;
+		manager.gameObjectfinishOden = prefabs.transform.Find("FinishOden").gameObject;
+		manager.particle = Particle(prefabs);
+		manager.finishButtonPrefab = FinishButtonPrefab(prefabs);
+		manager.buttonPrefab = ButtonRow(manager, "RedButtonClick", "YellowButtonClick", "BlueButtonClick");
+		manager.bgSprite = Resources.Load<Sprite>("odang_bg");
+		manager.OkBgSprite = Resources.Load<Sprite>("odang_ok_bg");
+		manager.isFinish = false;
+		manager.count = 10;
+		return Fill(manager);
+	}
+}
