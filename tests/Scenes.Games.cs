@@ -27,6 +27,7 @@ public static partial class Scenes
 	{
 		var ui = Fill(host.AddComponent<GameUiManager>());
 		ui.feverBtnBg.AddComponent<UIWidget>();
+		ui.feverBtn.transform.SetParent(ui.feverBtnBg.transform, false);
 		ui.feverBtnBg.SetActive(false);
 		return ui;
 	}
@@ -178,5 +179,51 @@ public static partial class Scenes
 		manager.isFinish = false;
 		manager.count = 10;
 		return Fill(manager);
+	}
+}
+
+public static partial class Scenes
+{
+	static GameObject RoachPrefab(GameObject prefabs, string name, bool king, UISceneAudioController audio, GameObject juice)
+	{
+		var roach = Add<Roach>(name, prefabs);
+		roach.isKingRoach = king;
+		roach.sceneAudioController = audio;
+		roach.p_deadJuice = juice;
+		roach.ani = Add<Animator>("body", roach.gameObject);
+		roach.ani.gameObject.AddComponent<SpriteRenderer>();
+		return roach.gameObject;
+	}
+
+	public static CatchRoachGameManager CatchRoach()
+	{
+		MainCamera();
+		var prefabs = Prefabs();
+		var host = Obj("0_manager");
+		Ui(host);
+		var manager = host.AddComponent<CatchRoachGameManager>();
+		manager.sceneAudioController = Audio("BUTTON", "FINISH", "ANSWER", "WRONG_ANSWER", "DIE", "HIT", "BG", "FEVER", "FINISHBG", "FINISH_SUCCESS", "FINISH_FAIL");
+		var juice = Add<SpriteRenderer>("deadJuice", prefabs).gameObject;
+		var roachAudio = Audio("die", "hit");
+		manager.p_roach = RoachPrefab(prefabs, "roach", false, roachAudio, juice);
+		manager.p_kingRoach = RoachPrefab(prefabs, "kingRoach", true, roachAudio, juice);
+		manager.ins_roaches = new System.Collections.Generic.List<GameObject>();
+		manager.isChekerOccupied = new bool[3];
+		manager.beams = new Collider[3];
+		for (int i = 0; i < 3; i++)
+		{
+			manager.beams[i] = Add<Collider>("beam" + (i + 1));
+			manager.beams[i].gameObject.layer = 8;
+			manager.beams[i].enabled = false;
+			Add<Collider>("checker" + (i + 1));
+			Button("lane" + (i + 1), manager, "OnClick_btn" + (i + 1));
+		}
+		manager.gradeMinScores = Grades(40, 30, 20, 15, 10, 5);
+		manager.roachSpeed = 0;
+		manager.spawnDelay = 3;
+		manager.maxRoachCountInScreen = 2;
+		manager.roach_finish = Obj("roach_finish", null, false);
+		manager.roach_finish.AddComponent<SpriteRenderer>();
+		return manager;
 	}
 }
