@@ -227,3 +227,33 @@ public static partial class Scenes
 		return manager;
 	}
 }
+
+public static partial class Scenes
+{
+	public static MatchActionGameManager MatchAction()
+	{
+		MainCamera();
+		var host = Obj("GameManager");
+		Ui(host);
+		var manager = host.AddComponent<MatchActionGameManager>();
+		manager.sceneAudioController = Audio("BUTTON", "FINISH", "ANSWER", "WRONG_ANSWER", "CHANGE", "O", "X", "BG", "FEVER", "FINISHBG", "FINISH_SUCCESS", "FINISH_FAIL", "FINISH_MOVE");
+		manager.spr_stages = new Sprite[6];
+		manager.spr_monitors = new Sprite[6];
+		for (int i = 0; i < 6; i++)
+		{
+			manager.spr_stages[i] = Resources.Load<Sprite>("stage_" + i);
+			manager.spr_monitors[i] = Resources.Load<Sprite>("monitor_" + i);
+		}
+		manager.ren_monitors = new SpriteRenderer[3];
+		for (int i = 0; i < 3; i++)
+		{
+			manager.ren_monitors[i] = Add<SpriteRenderer>("monitor" + (i + 1));
+			Button("btn" + (i + 1), manager, "OnClick_btn" + (i + 1));
+		}
+		manager.spr_correct = Resources.Load<Sprite>("correct");
+		manager.spr_wrong = Resources.Load<Sprite>("wrong");
+		manager.gradeMinScores = Grades(10, 8, 6, 4, 2, 1);
+		manager.playableTime = 10;
+		return Fill(manager);
+	}
+}
