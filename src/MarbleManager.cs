@@ -653,6 +653,7 @@ public class MarbleManager : MonoBehaviour
             StopCoroutine("Timer");
             StopCoroutine("finishAnimation");
             StopCoroutine("CheckFinish");
+            StopCoroutine("BottleCaseMove");
             StartCoroutine("BottleCaseMove", false);
             Destroy(finishObj);
         }

@@ -257,3 +257,32 @@ public static partial class Scenes
 		return Fill(manager);
 	}
 }
+
+public static partial class Scenes
+{
+	/// <summary>The NGUI background prefab: a label and the named sprites the games look up.</summary>
+	public static GameObject NguiBg(GameObject prefabs, params string[] sprites)
+	{
+		var bg = Obj("nguiBg", prefabs);
+		Add<UILabel>("desc", bg);
+		foreach (var name in sprites) Add<UISprite>(name, bg);
+		return bg;
+	}
+
+	public static MarbleManager Marble()
+	{
+		MainCamera();
+		var prefabs = Prefabs();
+		var host = Obj("GameManager");
+		Ui(host);
+		var manager = host.AddComponent<MarbleManager>();
+		manager.sceneAudioController = Audio("BUTTON", "FINISH", "ANSWER", "DROP", "WRONG_ANSWER", "BG", "FEVER", "FINISHBG", "FINISH_SUCCESS", "FINISH_FAIL", "FINISH_MOVE", "TIME", "MOVE");
+		manager.nguiBgPrefab = NguiBg(prefabs, "Score_BG");
+		manager.finishButtonPrefab = FinishButtonPrefab(prefabs);
+		manager.marblePrefab = Add<UISprite>("marble", prefabs).gameObject;
+		manager.particle = Particle(prefabs);
+		manager.buttonPrefab = ButtonRow(manager, "RedButtonClick", "YellowButtonClick", "BlueButtonClick");
+		manager.seconds = manager.maxSeconds = 15;
+		return Fill(manager);
+	}
+}
