@@ -503,8 +503,9 @@ public class ColoredPaperManager : MonoBehaviour {
             // The last two papers score without fever progress, so a fever cannot begin on them.
             if (coloredPapers.Count > 2)
             {
-                // feverCount only rises outside fever, so it hits 10 once per streak. Ten correct
-                // in a row starts fever, and a wrong answer resets the count.
+                // feverCount only rises outside fever and stays 10 during it, so fever starts
+                // once per streak. Ten correct in a row starts fever, and a wrong answer resets
+                // the count.
                 if (!isFeverCheck)
                 {
                     feverCount++;
@@ -515,7 +516,7 @@ public class ColoredPaperManager : MonoBehaviour {
                     // Fever doubles combo points. For example, combo 3 gives 600 instead of 300.
                     totalScore += (comboCount * (100 * feverScore));
                 }
-                if (feverCount == 10)
+                if (feverCount == 10 && !isFeverCheck)
                 {
                     Debug.Log("fever start" + feverCount);
                     isFeverCheck = true;
@@ -533,8 +534,7 @@ public class ColoredPaperManager : MonoBehaviour {
         {
             Debug.Log("Shake()");
             PlaySound((int)COLOREDPAPERSOUND.WRONG_ANSWER);
-            comboCount = 0;
-            // A miss clears the streak. Shake then banks any pending combo bonus.
+            // A miss clears the fever streak. Shake then banks the combo bonus and clears the combo.
             feverCount = 0;
 
             StartCoroutine("Shake");
@@ -639,7 +639,7 @@ public class ColoredPaperManager : MonoBehaviour {
         PlayTimeStop();
         FeverEnd();
         scoreCount += GetComboToScore(comboCount);
-        
+        comboCount = 0;
         
         StopCoroutine("Timer");
         timeSlider.gameObject.SetActive(false);

@@ -286,3 +286,26 @@ public static partial class Scenes
 		return Fill(manager);
 	}
 }
+
+public static partial class Scenes
+{
+	static readonly string[] FeverSprites = { "Score_BG", "Fever_Left", "Fever_Right", "fever_effect_Star", "Fever_Star01" };
+
+	public static ColoredPaperManager ColoredPaper()
+	{
+		MainCamera();
+		var prefabs = Prefabs();
+		var host = Obj("GameManager");
+		Ui(host);
+		var manager = host.AddComponent<ColoredPaperManager>();
+		manager.sceneAudioController = Audio("BUTTON", "FINISH", "ANSWER", "FAIL", "SUCCESS", "WRONG_ANSWER", "BG", "FEVER", "FINISHBG", "FINISH_SUCCESS", "FINISH_FAIL", "FINISH_MOVE", "TIME");
+		manager.nguiBgPrefab = NguiBg(prefabs, FeverSprites);
+		manager.coloredPaperPrefab = Add<UISprite>("paper", prefabs).gameObject;
+		manager.particle = Particle(prefabs);
+		manager.finishButtonPrefab = FinishButtonPrefab(prefabs);
+		manager.buttonPrefab = ButtonRow(manager, "RedButtonClick", "YellowButtonClick", "BlueButtonClick");
+		manager.gradeMinScores = Grades(30, 25, 20, 15, 10, 5);
+		manager.count = 20;
+		return Fill(manager);
+	}
+}
