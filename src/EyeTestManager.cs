@@ -520,7 +520,7 @@ public class EyeTestManager : MonoBehaviour
             StopCoroutine("CheckCombo");
             PlaySound((int)EYETESTSOUND.SUCCESS);
             this.currentItemIndex++;
-            if (!isFever)
+            if (!isFeverCheck)
             {
                 scoreCount++;
             }
@@ -640,8 +640,8 @@ public class EyeTestManager : MonoBehaviour
 
         this.scoreLabel.text = totalScore + string.Empty;
         // The colour flags stay set from the button press until here. This blocks further presses
-        // while the chart and hand are still moving.
-        this.isRed = this.isYellow = this.isBlue = false;
+        // while the chart and hand are still moving, and for good after the 50th answer.
+        this.isRed = this.isYellow = this.isBlue = currentItemIndex == 50;
         // The 50th correct answer ends the chart. This matches the count of 50 items built in
         // InitVisionItems.
         if (currentItemIndex == 50)
@@ -664,9 +664,9 @@ public class EyeTestManager : MonoBehaviour
         FeverEnd();
         PlayTimeStop();
         scoreCount += GetComboToScore(comboCount);
+        comboCount = 0;
         finishItemObj.SetActive(true);
         timeSlider.gameObject.SetActive(false);
-        this.isRed = this.isYellow = this.isBlue = false;
         numberBgObj.SetActive(false);
         this.hand.enabled = false;
         StopCoroutine("Timer");

@@ -309,3 +309,31 @@ public static partial class Scenes
 		return Fill(manager);
 	}
 }
+
+public static partial class Scenes
+{
+	public static EyeTestManager EyeTest()
+	{
+		MainCamera();
+		var prefabs = Prefabs();
+		var host = Obj("GameManager");
+		Ui(host);
+		var manager = host.AddComponent<EyeTestManager>();
+		manager.sceneAudioController = Audio("BUTTON", "FINISH", "FINGER", "SUCCESS", "WRONG_ANSWER", "BG", "FEVER", "FINISHBG", "FINISH_SUCCESS", "FINISH_FAIL", "FINISH_LOOP", "FINISH_MOVE", "TIME");
+		manager.nguiBgPrefab = NguiBg(prefabs, FeverSprites);
+		manager.visionItemPrefab = Obj("visionItem", prefabs);
+		Add<UISprite>("symbol", manager.visionItemPrefab);
+		Add<UILabel>("number", manager.visionItemPrefab);
+		manager.hand = Add<UISprite>("hand");
+		manager.finishItemObj = Add<UISprite>("finishItem", null, false).gameObject;
+		manager.finishTargetObj = Add<UISprite>("finishTarget").gameObject;
+		manager.finishRotateObj = Add<UISprite>("finishRotate").gameObject;
+		manager.numberBgSprite = Resources.Load<Sprite>("numberBg");
+		manager.particle = Particle(prefabs);
+		manager.finishButtonPrefab = FinishButtonPrefab(prefabs);
+		manager.buttonPrefab = ButtonRow(manager, "RedButtonClick", "YellowButtonClick", "BlueButtonClick");
+		manager.gradeMinScores = Grades(100, 80, 60, 40, 20, 10);
+		manager.count = 50;
+		return Fill(manager);
+	}
+}

@@ -1,0 +1,133 @@
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+public class EyeTestTests : TestBase
+{
+	EyeTestManager game;
+
+	void Open() { Load("EyeTestScene", () => game = Scenes.EyeTest()); }
+
+	int Score { get { return (int)typeof(EyeTestManager).GetField("scoreCount", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(game); } }
+
+	/// <summary>The symbol at the top of the chart: the first one still on the panel.</summary>
+	UISprite Current()
+	{
+		return game.visionItemPanel.GetComponentsInChildren<UISprite>().First();
+	}
+
+	/// <summary>Presses the button for the way the current symbol faces (or a wrong one), then waits
+	/// until the chart and hand have moved, as a player would before the next answer.</summary>
+	void Answer(bool right = true)
+	{
+		string[] directions = { "left", "center", "right" };
+		string[] buttons = { "Red", "Yellow", "Blue" };
+		int index = System.Array.IndexOf(directions, Current().tag);
+		Engine.Click(game.buttonPrefab.transform.Find(buttons[right ? index : (index + 1) % 3]).gameObject);
+		Engine.Run(0.3f);
+	}
+
+	void Start()
+	{
+		Open();
+		Engine.Run(1.6f);
+	}
+
+	static float Apart(float a, float b)
+	{
+		float d = System.Math.Abs(a - b) % 360;
+		return d > 180 ? 360 - d : d;
+	}
+
+	/// <summary>Taps the finish button when the spinning mark is on the target, or far from it.</summary>
+	bool StopTheMark(bool onTarget)
+	{
+		var mark = game.finishRotateObj.transform;
+		float target = game.finishTargetObj.transform.localEulerAngles.z;
+		bool done = Engine.RunUntil(() => GameObject.Find("FinishButton(Clone)") != null
+			&& (onTarget ? Apart(mark.eulerAngles.z, target) < 6 : Apart(mark.eulerAngles.z, target) > 60), 8f);
+		Engine.Click(GameObject.Find("FinishButton(Clone)").transform.Find("Button").gameObject);
+		return done;
+	}
+
+	[Fact]
+	public void FiftyAnswersFeverFinishAndResult()
+	{
+		Start();
+		Assert.Equal("GAME START", game.ui.lb_gameStart.text);
+		for (int i = 1; i <= 50; i++)
+		{
+			Answer();
+			Assert.Equal(i + " Combo", game.ui.lb_combo.text);
+		}
+		Assert.Empty(Engine.exceptions);
+		Assert.True(Score > 60);
+		int beforeFinish = Score;
+		Engine.Click(game.buttonPrefab.transform.Find("Red").gameObject);
+		Assert.True(StopTheMark(true));
+		Assert.Equal("FINISH SUCCESS", game.ui.lb_message.text);
+		Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "ResultScene", 6f));
+		Assert.Empty(Engine.exceptions);
+		Assert.Equal(beforeFinish + 5, User.gameScore);
+		Assert.InRange(User.gameTime, 14f, 17f);
+		Assert.Equal("S", User.gameGrade);
+	}
+
+	[Fact]
+	public void OnlyFeverAnswersScoreTwoAndWrongOnesShake()
+	{
+		Start();
+		for (int i = 0; i < 5; i++) Answer();
+		Assert.Equal(5, Score);
+		float before = game.timeSlider.value;
+		Answer(false);
+		Assert.Equal(6, Score);
+		Assert.InRange(before - game.timeSlider.value, 1.2f / 30, 1.4f / 30);
+		for (int i = 0; i < 10; i++) Answer();
+		Assert.Equal(16, Score);
+		Answer();
+		Assert.Equal(18, Score);
+		Engine.Run(5f);
+		Answer();
+		Assert.Equal(18 + 2 + 1, Score);
+	}
+
+	[Fact]
+	public void MarkOffTargetOrGaugeEmptyFailsAndTimeOutScoresZero()
+	{
+		Start();
+		for (int i = 0; i < 50; i++) Answer();
+		int beforeFinish = Score;
+		Assert.True(StopTheMark(false));
+		Assert.Equal("FINISH FAIL", game.ui.lb_message.text);
+		Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "ResultScene", 6f));
+		Assert.Equal(beforeFinish, User.gameScore);
+
+		Engine.Reset();
+		Start();
+		for (int i = 0; i < 50; i++) Answer();
+		Assert.True(Engine.RunUntil(() => game.ui.lb_message.text == "FINISH FAIL", 10f));
+
+		Engine.Reset();
+		User.SetGameMode(1);
+		Start();
+		Assert.True(Engine.RunUntil(() => game.ui.lb_message.text == "Time Out", 31f));
+		Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "ResultScene", 6f));
+		Assert.Equal(0, User.gameScore);
+		Assert.Equal("F", User.gameGrade);
+	}
+
+	[Fact]
+	public void ComboTableGradesAndBack()
+	{
+		Open();
+		var combo = typeof(EyeTestManager).GetMethod("GetComboToScore", BindingFlags.NonPublic | BindingFlags.Instance);
+		int[] combos = { 4, 5, 10, 15, 20, 25, 30, 35, 40, 45, 50, 55 };
+		int[] pays = { 0, 1, 2, 4, 6, 8, 11, 14, 17, 21, 25, 0 };
+		Assert.Equal(pays, combos.Select(c => (int)combo.Invoke(game, new object[] { c })).ToArray());
+		Engine.PressKey(KeyCode.Escape);
+		Engine.Frame();
+		Assert.Equal("FreeMode", Application.loadedLevelName);
+	}
+}
