@@ -255,9 +255,9 @@ public class FishCuttingManager : MonoBehaviour {
 				totalScore += comboCount * itemScore * feverScore;
 			}
 			
-			// Fever is not started once all 40 fish are used, because the finish round follows at
-			// that point.
-			if(!isFeverCheck && feverCount == 10 && currentItemIndex < 40){
+			// Fever is not started on the last fish (index 39), because the finish round follows
+			// it.
+			if(!isFeverCheck && feverCount == 10 && currentItemIndex < 39){
 				isFeverCheck = true;
 				StartCoroutine("feverAnimation");
 			}
@@ -487,6 +487,7 @@ public class FishCuttingManager : MonoBehaviour {
 		PlayTimeStop();
 		
 		scoreCount += GetComboToScore(comboCount);
+		comboCount = 0;
 		
 		// Clearing the colour flags here stops a late tap from landing on a fish that is no longer
 		// there.
@@ -1430,6 +1431,7 @@ public class FishCuttingManager : MonoBehaviour {
 					ui.UpdateMessage("FINISH SUCCESS");
 					StartCoroutine("Particles");
 					scoreCount += GetComboToScore(comboCount);
+					comboCount = 0;
 					// A successful finish adds a flat 5 on top of the combo bonus.
 					scoreCount += 5;
 					finishKnife.enabled = false;

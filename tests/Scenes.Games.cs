@@ -337,3 +337,32 @@ public static partial class Scenes
 		return Fill(manager);
 	}
 }
+
+public static partial class Scenes
+{
+	public static FishCuttingManager FishCutting()
+	{
+		MainCamera();
+		var prefabs = Prefabs();
+		var host = Obj("GameManager");
+		Ui(host);
+		var manager = host.AddComponent<FishCuttingManager>();
+		manager.sceneAudioController = Audio("BUTTON", "FINISH", "ANSWER", "WRONG_ANSWER", "KNIFE", "LINE", "MOVE", "BG", "FEVER", "FINISHBG", "FINISH_SUCCESS", "FINISH_FAIL", "FINISH_MOVE", "TIME");
+		manager.nguiBgPrefab = NguiBg(prefabs, FeverSprites);
+		manager.sharkHit = Obj("sharkHit");
+		Add<UISprite>("shark02", manager.sharkHit);
+		Add<UISprite>("shark03", manager.sharkHit);
+		manager.fishItemPrefab = Obj("fish", prefabs);
+		for (int i = 1; i <= 4; i++) Add<UISprite>("piece" + i, manager.fishItemPrefab).tag = "fish0" + i;
+		manager.particle = Particle(prefabs);
+		manager.finishButtonPrefab = FinishButtonPrefab(prefabs);
+		manager.buttonPrefab = ButtonRow(manager, "RedButtonClick", "YellowButtonClick", "BlueButtonClick");
+		manager.gradeMinScores = Grades(60, 50, 40, 30, 20, 10);
+		manager.seconds = manager.maxSeconds = 60;
+		manager.finishCount = 8;
+		Fill(manager);
+		foreach (var sprite in new[] { manager.line01, manager.line02, manager.line03, manager.knife01, manager.knife02, manager.knife03, manager.effect01, manager.effect02, manager.effect03 })
+			sprite.enabled = false;
+		return manager;
+	}
+}
