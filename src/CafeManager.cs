@@ -963,6 +963,7 @@ public class CafeManager : MonoBehaviour
 		PlayTimeStop ();
 		FeverEnd ();
 		scoreCount += GetComboToScore (comboCount);
+		comboCount = 0;
 		StopCoroutine ("Timer");
 		timeSlider.gameObject.SetActive (false);
 
@@ -1059,9 +1060,9 @@ public class CafeManager : MonoBehaviour
 			PlaySound((int)CAFESOUND.SUCCESS);
 
 			scoreCount++;
-			// The combo display and counter stop growing once 40 orders have been issued, so the
-			// final order does not raise the combo.
-			if(currentCount< 40){
+			// The combo display and counter grow through the 40th regular order; the final order
+			// (count 41) does not raise the combo.
+			if(currentCount <= 40){
 				ui.UpdateCombo (++comboCount);
 			}
 			// During fever each correct answer scores double (feverScore) and does not add to
@@ -1240,7 +1241,8 @@ public class CafeManager : MonoBehaviour
 					ui.UpdateMessage ("FINISH SUCCESS");
 					StartCoroutine("Particles");
 					// The exact-count finish adds a flat 5 points, and CheckMenu is given
-					// menu02Type (6), so it counts as a correct answer.
+					// menu02Type (6), so it counts as a correct answer. CheckMenu then starts
+					// moveSelectScene, once, for the final order.
 					scoreCount += 5;
 					isTimer = false;
 					isFinish = false;
@@ -1249,16 +1251,14 @@ public class CafeManager : MonoBehaviour
 
 					StopCoroutine ("OrderTimer");
 					StartCoroutine ("CheckMenu", menu02Type);
-					StopCoroutine ("FinishAnimation");
-					StartCoroutine ("moveSelectScene");
+					StopCoroutine ("finishAnimation");
 				} else {
 
 					PlaySound ((int)CAFESOUND.FINISH_FAIL);
 					bg.color = Color.red;
 					ui.UpdateMessage ("FINISH FAIL");
 					StartCoroutine ("CheckMenu", -1);
-					StopCoroutine ("FinishAnimation");
-					StartCoroutine ("moveSelectScene");
+					StopCoroutine ("finishAnimation");
 				}
 
 				break;

@@ -366,3 +366,26 @@ public static partial class Scenes
 		return manager;
 	}
 }
+
+public static partial class Scenes
+{
+	public static CafeManager Cafe()
+	{
+		MainCamera();
+		var prefabs = Prefabs();
+		var host = Obj("GameManager");
+		Ui(host);
+		var manager = host.AddComponent<CafeManager>();
+		manager.sceneAudioController = Audio("BUTTON", "FINISH", "FAIL", "SUCCESS", "CHANGE", "BG", "FEVER", "FINISHBG", "FINISH_SUCCESS", "FINISH_FAIL", "FINISH_MOVE", "TIME");
+		manager.nguiBgPrefab = NguiBg(prefabs, FeverSprites);
+		manager.guestPrefab = Add<UISprite>("guest", prefabs).gameObject;
+		manager.menuPrefab = Add<UISprite>("menu", prefabs).gameObject;
+		manager.particle = Particle(prefabs);
+		manager.finishButtonPrefab = FinishButtonPrefab(prefabs);
+		manager.buttonPrefab = ButtonRow(manager, "RedButtonClick", "YellowButtonClick", "BlueButtonClick");
+		manager.gradeMinScores = Grades(70, 60, 50, 40, 30, 20);
+		manager.seconds = manager.maxSeconds = 30;
+		manager.finishCount = 10;
+		return Fill(manager);
+	}
+}
