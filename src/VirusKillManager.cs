@@ -950,6 +950,7 @@ public class VirusKillManager : MonoBehaviour
 					ui.UpdateMessage ("FINISH SUCCESS");
 					StartCoroutine ("Particles");
 					scoreCount += GetComboToScore (comboCount);
+					comboCount = 0;
 					// A successful finish adds the banked combo bonus plus a flat 5.
 					scoreCount += 5;
 		

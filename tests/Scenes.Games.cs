@@ -389,3 +389,28 @@ public static partial class Scenes
 		return Fill(manager);
 	}
 }
+
+public static partial class Scenes
+{
+	public static VirusKillManager VirusKill()
+	{
+		var prefabs = Prefabs();
+		var host = Obj("GameManager");
+		Ui(host);
+		var manager = host.AddComponent<VirusKillManager>();
+		manager.sceneAudioController = Audio("BUTTON", "FINISHM", "ANSWER", "WRONG_ANSWER", "SUCCESS", "BG", "FEVER", "FINISHBG", "FINISH_SUCCESS", "FINISH_FAIL", "FINISH_MOVE", "TIME");
+		manager.nguiBgPrefab = NguiBg(prefabs, FeverSprites);
+		manager.monsterPrefab = Add<UISprite>("monster", prefabs).gameObject;
+		manager.effectPrefab = Add<UISprite>("effect", prefabs).gameObject;
+		manager.particle = Particle(prefabs);
+		manager.finishButtonPrefab = FinishButtonPrefab(prefabs);
+		manager.buttonPrefab = ButtonRow(manager, "RedButtonClick", "YellowButtonClick", "BlueButtonClick");
+		manager.gradeMinScores = Grades(30, 25, 20, 15, 10, 5);
+		manager.count = 5;
+		manager.stageMaxCount = 5;
+		manager.finishCount = 15;
+		manager.seconds = manager.maxSeconds = 30;
+		manager.camera2D = MainCamera();
+		return Fill(manager);
+	}
+}
