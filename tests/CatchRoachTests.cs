@@ -10,7 +10,7 @@ public class CatchRoachTests : TestBase
 
 	void Open() { Load("catchRoach", () => game = Scenes.CatchRoach()); }
 
-	static int Lane(GameObject roach) { return Mathf.Clamp((int)Math.Round(roach.transform.position.x / 2.4f) + 1, 0, 2); }
+	static int Lane(GameObject roach) { return Math.Clamp((int)Math.Round(roach.transform.position.x / 2.4f) + 1, 0, 2); }
 
 	/// <summary>The player taps the lane of the lowest living roach on screen; the physics reports
 	/// the beam's hit while the beam is on.</summary>

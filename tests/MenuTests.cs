@@ -118,7 +118,7 @@ public class MenuTests : TestBase
 		int[] types = { 2, 1, 2, 2, 1, 1, 1, 1, 2, 1 };
 		for (int i = 0; i < 10; i++)
 		{
-			Engine.Click(list.scrollView.transform.GetChild(i).gameObject);
+			Engine.Click(GameObject.Find("game" + (i + 1)));
 			Assert.Equal(i + 1, User.currentStage);
 			Assert.Equal(types[i], User.gameType);
 		}

@@ -27,7 +27,7 @@ public static partial class Scenes
 	{
 		var ui = Fill(host.AddComponent<GameUiManager>());
 		ui.feverBtnBg.AddComponent<UIWidget>();
-		ui.feverBtn.transform.SetParent(ui.feverBtnBg.transform, false);
+		ui.feverBtn.transform.parent = ui.feverBtnBg.transform;
 		ui.feverBtnBg.SetActive(false);
 		return ui;
 	}

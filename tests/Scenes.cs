@@ -6,10 +6,17 @@ using UnityEngine;
 
 public static partial class Scenes
 {
+	/// <summary>A child of the object, found by name as a player would spot it.</summary>
+	public static Transform Find(this Transform parent, string name)
+	{
+		foreach (Transform child in parent) if (child.name == name) return child;
+		return null;
+	}
+
 	public static GameObject Obj(string name, GameObject parent = null, bool active = true)
 	{
 		var go = new GameObject(name);
-		if (parent != null) go.transform.SetParent(parent.transform, false);
+		if (parent != null) go.transform.parent = parent.transform;
 		go.SetActive(active);
 		return go;
 	}

@@ -8,8 +8,6 @@ public class UIWidget : MonoBehaviour
 {
 	public Color color = Color.white;
 	public int depth;
-	public int width = 100;
-	public int height = 100;
 	public float alpha { get { return color.a; } set { color.a = value; } }
 	public virtual void MakePixelPerfect() { }
 }
@@ -43,7 +41,6 @@ public class UITexture : UIWidget
 
 public class UIPanel : MonoBehaviour
 {
-	public float alpha = 1f;
 	public Vector2 clipOffset;
 }
 
@@ -182,7 +179,4 @@ public static class NGUITools
 	}
 }
 
-public class BetterList<T> : List<T>
-{
-	public int size { get { return Count; } }
-}
+public class BetterList<T> : List<T> { }

@@ -7,8 +7,8 @@ using UnityEngine;
 
 public enum LeanTweenType
 {
-	notUsed, linear, easeOutQuad, easeInQuad, easeInOutQuad, easeInQuint, easeOutQuint,
-	easeInSine, easeOutSine, easeInOutSine, easeInBack, easeOutBack, easeOutBounce, easeSpring
+	linear, easeOutQuad, easeInQuint, easeOutQuint, easeOutSine, easeInOutSine, easeInBack, easeOutBack,
+	easeOutBounce, easeSpring
 }
 
 public class LTDescr
@@ -47,14 +47,11 @@ public class LTDescr
 		const float s = 1.70158f;
 		switch (type)
 		{
-			case LeanTweenType.easeInQuad: return t * t;
 			case LeanTweenType.easeOutQuad: return 1 - (1 - t) * (1 - t);
-			case LeanTweenType.easeInOutQuad: return t < 0.5f ? 2 * t * t : 1 - 2 * (1 - t) * (1 - t);
 			case LeanTweenType.easeInQuint: return t * t * t * t * t;
 			case LeanTweenType.easeOutQuint: return 1 - (float)Math.Pow(1 - t, 5);
-			case LeanTweenType.easeInSine: return 1 - Mathf.Cos(t * Mathf.PI / 2);
-			case LeanTweenType.easeOutSine: return Mathf.Sin(t * Mathf.PI / 2);
-			case LeanTweenType.easeInOutSine: return -(Mathf.Cos(Mathf.PI * t) - 1) / 2;
+			case LeanTweenType.easeOutSine: return (float)Math.Sin(t * Math.PI / 2);
+			case LeanTweenType.easeInOutSine: return (float)-(Math.Cos(Math.PI * t) - 1) / 2;
 			case LeanTweenType.easeInBack: return t * t * ((s + 1) * t - s);
 			case LeanTweenType.easeOutBack: t -= 1; return t * t * ((s + 1) * t + s) + 1;
 			case LeanTweenType.easeOutBounce:
@@ -63,7 +60,7 @@ public class LTDescr
 				if (t < 2.5f / 2.75f) { t -= 2.25f / 2.75f; return 7.5625f * t * t + 0.9375f; }
 				t -= 2.625f / 2.75f; return 7.5625f * t * t + 0.984375f;
 			case LeanTweenType.easeSpring:
-				return (Mathf.Sin(t * Mathf.PI * (0.2f + 2.5f * t * t * t)) * (float)Math.Pow(1f - t, 2.2f) + t) * (1f + 1.2f * (1f - t));
+				return ((float)Math.Sin(t * Math.PI * (0.2f + 2.5f * t * t * t)) * (float)Math.Pow(1f - t, 2.2f) + t) * (1f + 1.2f * (1f - t));
 			default: return t;
 		}
 	}

@@ -65,7 +65,7 @@ public class iTween
 		}
 		else
 		{
-			target.transform.localScale = end ? origin : origin + amount * (Mathf.Sin(t * Mathf.PI * 3) * (1 - t));
+			target.transform.localScale = end ? origin : origin + amount * ((float)System.Math.Sin(t * System.Math.PI * 3) * (1 - t));
 		}
 	}
 }

@@ -6,11 +6,10 @@ using System.Collections.Generic;
 namespace UnityEngine
 {
 	public class Sprite : Object { }
-	public class Texture : Object { public int width; public int height; }
+	public class Texture : Object { }
 	public class Texture2D : Texture
 	{
-		public Texture2D(int width, int height) { this.width = width; this.height = height; }
-		public byte[] bytes;
+		internal byte[] bytes;
 	}
 	public class AudioClip : Object { }
 	public class TextAsset : Object
@@ -18,7 +17,6 @@ namespace UnityEngine
 		internal string content;
 		public string text { get { return content; } }
 	}
-	public class Material : Object { }
 
 	public class Renderer : Component
 	{
@@ -29,7 +27,6 @@ namespace UnityEngine
 	{
 		public Sprite sprite;
 		public Color color = Color.white;
-		public int sortingOrder;
 	}
 
 	/// <summary>Records what the game asks of it: the clip, loop and volume, each Play/Stop and one-shot.</summary>
@@ -44,7 +41,6 @@ namespace UnityEngine
 		public void Play() { playCount++; isPlaying = true; }
 		public void Stop() { isPlaying = false; }
 		public void PlayOneShot(AudioClip clip) { oneShots.Add(clip); }
-		public void PlayOneShot(AudioClip clip, float volumeScale) { oneShots.Add(clip); }
 	}
 
 	/// <summary>Records the state last played; speed is kept.</summary>
@@ -60,7 +56,6 @@ namespace UnityEngine
 	{
 		[System.NonSerialized] public bool isPlaying;
 		public bool Play() { isPlaying = true; return true; }
-		public bool Play(string animation) { isPlaying = true; return true; }
 		public void Stop() { isPlaying = false; }
 	}
 
@@ -81,13 +76,9 @@ namespace UnityEngine
 	public class Collider : Component
 	{
 		public bool enabled = true;
-		public bool isTrigger;
 	}
 
-	public class Collider2D : Behaviour
-	{
-		public bool isTrigger;
-	}
+	public class Collider2D : Behaviour { }
 
 	/// <summary>What the physics engine would pass to OnCollisionEnter/Stay/Exit: the other collider.</summary>
 	public class Collision
@@ -101,8 +92,8 @@ namespace UnityEngine
 	/// <summary>An orthographic camera: orthographicSize is half the view's height, aspect its width over height.</summary>
 	public class Camera : Behaviour
 	{
-		public float orthographicSize = 1f;
-		public float aspect = 720f / 1280f;
+		internal float orthographicSize = 1f;
+		internal float aspect = 720f / 1280f;
 		public static Camera main {
 			get {
 				var go = GameObject.FindWithTag("MainCamera");

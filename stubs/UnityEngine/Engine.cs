@@ -45,7 +45,7 @@ namespace UnityEngine
 			Time.timeScale = 1f; Time.deltaTime = 0f;
 			Input.current = new InputState();
 			Application.platform = RuntimePlatform.Android;
-			Application.loadedLevelName = ""; Application.loadedLevel = 0; Application.quitRequested = false;
+			Application.loadedLevelName = ""; Application.quitRequested = false;
 			Handheld.vibrations = 0;
 			Random.generator = new System.Random(1);
 			LeanTween.Reset();
@@ -153,7 +153,6 @@ namespace UnityEngine
 				if (!go.destroyed && go.transform.parent == null && !go.persistent) DestroyNow(go);
 			Application.loadedLevelName = name;
 			if (!levels.Contains(name)) levels.Add(name);
-			Application.loadedLevel = levels.IndexOf(name);
 			if (scenes.TryGetValue(name, out var build))
 			{
 				deferredAwake = new List<MonoBehaviour>();
@@ -166,7 +165,7 @@ namespace UnityEngine
 				}
 			}
 			foreach (var mb in behaviours.ToList())
-				if (!mb.destroyed && mb.awoken) Call(mb, "OnLevelWasLoaded", Application.loadedLevel, true);
+				if (!mb.destroyed && mb.awoken) Call(mb, "OnLevelWasLoaded", levels.IndexOf(name), true);
 		}
 
 		/// <summary>The live components of type T on active objects.</summary>

@@ -8,14 +8,12 @@ using System.IO;
 
 namespace UnityEngine
 {
-	public enum KeyCode { None = 0, Escape = 27, Space = 32, Menu = 319 }
+	public enum KeyCode { None = 0, Escape = 27 }
 	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
-	public enum RuntimePlatform { WindowsEditor = 7, Android = 11, IPhonePlayer = 8 }
+	public enum RuntimePlatform { WindowsEditor = 7, Android = 11 }
 
 	public struct Touch
 	{
-		public int fingerId;
-		public Vector2 position;
 		public TouchPhase phase;
 	}
 
@@ -24,7 +22,6 @@ namespace UnityEngine
 		internal static Engine.InputState current = new Engine.InputState();
 		public static bool GetMouseButtonDown(int button) { return button == 0 && current.down; }
 		public static bool GetMouseButtonUp(int button) { return button == 0 && current.up; }
-		public static bool GetMouseButton(int button) { return button == 0 && current.down; }
 		public static bool GetKeyDown(KeyCode key) { return current.key == key && key != KeyCode.None; }
 		public static int touchCount { get { return current.down || current.up ? 1 : 0; } }
 		public static Touch GetTouch(int index)
@@ -38,7 +35,6 @@ namespace UnityEngine
 	{
 		public static RuntimePlatform platform = RuntimePlatform.Android;
 		public static string loadedLevelName = "";
-		public static int loadedLevel;
 		/// <summary>Set by Quit; the host reads it.</summary>
 		public static bool quitRequested;
 		public static void LoadLevel(string name) { Engine.pendingLevel = name; }
@@ -50,7 +46,6 @@ namespace UnityEngine
 		public static float deltaTime { get; internal set; }
 		public static float time { get { return (float)Engine.time; } }
 		public static float timeScale = 1f;
-		public static int frameCount { get { return Engine.frameCount; } }
 	}
 
 	public static class Screen
@@ -64,7 +59,6 @@ namespace UnityEngine
 	public static class Debug
 	{
 		public static void Log(object message) { Console.WriteLine(message); }
-		public static void LogWarning(object message) { Console.WriteLine("Warning: " + message); }
 		public static void LogError(object message) { Console.WriteLine("Error: " + message); }
 	}
 
@@ -72,24 +66,18 @@ namespace UnityEngine
 	{
 		internal static Dictionary<string, object> values = new Dictionary<string, object>();
 		public static bool HasKey(string key) { return values.ContainsKey(key); }
-		public static void DeleteKey(string key) { values.Remove(key); }
 		public static void SetInt(string key, int value) { values[key] = value; }
 		public static void SetFloat(string key, float value) { values[key] = value; }
 		public static void SetString(string key, string value) { values[key] = value; }
-		public static int GetInt(string key) { return GetInt(key, 0); }
-		public static int GetInt(string key, int defaultValue) { return values.TryGetValue(key, out var v) && v is int i ? i : defaultValue; }
-		public static float GetFloat(string key) { return GetFloat(key, 0f); }
-		public static float GetFloat(string key, float defaultValue) { return values.TryGetValue(key, out var v) && v is float f ? f : defaultValue; }
-		public static string GetString(string key) { return GetString(key, ""); }
-		public static string GetString(string key, string defaultValue) { return values.TryGetValue(key, out var v) && v is string s ? s : defaultValue; }
-		public static void Save() { }
+		public static int GetInt(string key) { return values.TryGetValue(key, out var v) && v is int i ? i : 0; }
+		public static float GetFloat(string key) { return values.TryGetValue(key, out var v) && v is float f ? f : 0f; }
+		public static string GetString(string key) { return values.TryGetValue(key, out var v) && v is string s ? s : ""; }
 	}
 
 	public static class Resources
 	{
 		internal static Dictionary<string, Object> loaded = new Dictionary<string, Object>(StringComparer.OrdinalIgnoreCase);
 
-		public static Object Load(string path) { return Load(path, typeof(Object)); }
 		public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
 		/// <summary>
 		/// A TextAsset is read from the Resources folder beside the game; any other type is a blank
@@ -108,7 +96,7 @@ namespace UnityEngine
 			}
 			else
 			{
-				asset = (Object)Activator.CreateInstance(type == typeof(Object) ? typeof(Sprite) : type, true);
+				asset = (Object)Activator.CreateInstance(type, true);
 			}
 			asset.name = path.Substring(path.LastIndexOf('/') + 1);
 			loaded[key] = asset;
@@ -129,7 +117,7 @@ namespace UnityEngine
 	}
 
 	/// <summary>The device's Java bridge; only java/util/Locale is answered, from .NET's current culture.</summary>
-	public class AndroidJavaObject : IDisposable
+	public class AndroidJavaObject
 	{
 		internal CultureInfo culture;
 		internal AndroidJavaObject(CultureInfo culture) { this.culture = culture; }
@@ -140,7 +128,6 @@ namespace UnityEngine
 			if (methodName == "getDisplayLanguage") return (T)(object)(culture.IsNeutralCulture || culture.Name == "" ? culture : culture.Parent).EnglishName;
 			throw new NotSupportedException(methodName);
 		}
-		public void Dispose() { }
 	}
 
 	public class AndroidJavaClass : AndroidJavaObject
@@ -162,10 +149,10 @@ namespace UnityEngine
 	/// <summary>Loads a file:// URL, or a loopback http URL, into a Texture2D.</summary>
 	public class WWW
 	{
-		public string url;
-		public string error;
-		public byte[] bytes;
-		public bool isDone;
+		string url;
+		string error;
+		byte[] bytes;
+		internal bool isDone;
 		public WWW(string url)
 		{
 			this.url = url;
@@ -182,7 +169,7 @@ namespace UnityEngine
 		public Texture2D texture {
 			get {
 				if (bytes == null) return null;
-				return new Texture2D(8, 8) { bytes = bytes, name = url };
+				return new Texture2D { bytes = bytes, name = url };
 			}
 		}
 	}
