@@ -33,7 +33,7 @@ public class CafeTests : TestBase
 	{
 		Assert.True(Engine.RunUntil(() => GameObject.Find("FinishButton(Clone)") != null, 8f));
 		Assert.Equal("bubble_menu_final", game.speechBubbleMenu.spriteName);
-		for (int i = 0; i < taps; i++) { Engine.Click(GameObject.Find("FinishButton(Clone)").transform.Find("Button").gameObject); Engine.Frame(); }
+		TapFinish(taps);
 	}
 
 	[Fact]
@@ -101,12 +101,9 @@ public class CafeTests : TestBase
 	public void ComboTableGradesAndBack()
 	{
 		Open();
-		var combo = typeof(CafeManager).GetMethod("GetComboToScore", BindingFlags.NonPublic | BindingFlags.Instance);
 		int[] combos = { 3, 4, 8, 12, 32, 36, 40 };
-		Assert.Equal(new[] { 0, 1, 2, 4, 19, 0, 25 }, combos.Select(c => (int)combo.Invoke(game, new object[] { c })).ToArray());
+		Assert.Equal(new[] { 0, 1, 2, 4, 19, 0, 25 }, ComboPays(game, combos));
 		Assert.Equal(new[] { "S", "A", "E", "F" }, new float[] { 70, 69, 20, 19 }.Select(game.GetGrade).ToArray());
-		Engine.PressKey(KeyCode.Escape);
-		Engine.Frame();
-		Assert.Equal("FreeMode", Application.loadedLevelName);
+		AssertBackGoesTo("FreeMode");
 	}
 }

@@ -119,8 +119,6 @@ public class CatchRoachTests : TestBase
 	{
 		User.SetGameMode(1);
 		Open();
-		Engine.PressKey(KeyCode.Escape);
-		Engine.Frame();
-		Assert.Equal("StroyMode", Application.loadedLevelName);
+		AssertBackGoesTo("StroyMode");
 	}
 }

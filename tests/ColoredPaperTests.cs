@@ -29,8 +29,6 @@ public class ColoredPaperTests : TestBase
 		Engine.Run(0.3f);
 	}
 
-	GameObject FinishButton() { return GameObject.Find("FinishButton(Clone)").transform.Find("Button").gameObject; }
-
 	[Fact]
 	public void MixesFeverFinishTapsAndResult()
 	{
@@ -45,8 +43,7 @@ public class ColoredPaperTests : TestBase
 			if (i == 10) Assert.True(game.sceneAudioController.FeverBgAudio.isPlaying);
 		}
 		Assert.Equal("finish", Top().tag);
-		Assert.True(Engine.RunUntil(() => GameObject.Find("FinishButton(Clone)") != null, 5f));
-		for (int i = 0; i < 15; i++) { Engine.Click(FinishButton()); Engine.Frame(); }
+		TapFinish(15);
 		Assert.Equal("x 0", game.finishCountLabel.text);
 		Assert.True(Engine.RunUntil(() => game.ui.lb_message.text == "FINISH SUCCESS", 4f));
 		Assert.True(game.frog.enabled);
@@ -84,8 +81,7 @@ public class ColoredPaperTests : TestBase
 			Open(3);
 			Engine.Run(1.6f);
 			Answer(); Answer();
-			Assert.True(Engine.RunUntil(() => GameObject.Find("FinishButton(Clone)") != null, 5f));
-			for (int i = 0; i < taps; i++) { Engine.Click(FinishButton()); Engine.Frame(); }
+			TapFinish(taps);
 			Assert.True(Engine.RunUntil(() => game.ui.lb_message.text == "FINISH FAIL", 4f));
 			Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "ResultScene", 6f));
 			Assert.Equal(2, User.gameScore);
@@ -106,13 +102,10 @@ public class ColoredPaperTests : TestBase
 	public void ComboTableGradesAndBack()
 	{
 		Open();
-		var combo = typeof(ColoredPaperManager).GetMethod("GetComboToScore", BindingFlags.NonPublic | BindingFlags.Instance);
 		int[] combos = { 3, 4, 8, 12, 16, 20, 24, 28, 32, 36, 40 };
 		int[] pays = { 0, 1, 2, 4, 5, 8, 11, 15, 19, 0, 25 };
-		Assert.Equal(pays, combos.Select(c => (int)combo.Invoke(game, new object[] { c })).ToArray());
+		Assert.Equal(pays, ComboPays(game, combos));
 		Assert.Equal(new[] { "S", "E", "F" }, new float[] { 30, 5, 4 }.Select(game.GetGrade).ToArray());
-		Engine.PressKey(KeyCode.Escape);
-		Engine.Frame();
-		Assert.Equal("FreeMode", Application.loadedLevelName);
+		AssertBackGoesTo("FreeMode");
 	}
 }

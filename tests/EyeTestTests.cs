@@ -122,12 +122,9 @@ public class EyeTestTests : TestBase
 	public void ComboTableGradesAndBack()
 	{
 		Open();
-		var combo = typeof(EyeTestManager).GetMethod("GetComboToScore", BindingFlags.NonPublic | BindingFlags.Instance);
 		int[] combos = { 4, 5, 10, 15, 20, 25, 30, 35, 40, 45, 50, 55 };
 		int[] pays = { 0, 1, 2, 4, 6, 8, 11, 14, 17, 21, 25, 0 };
-		Assert.Equal(pays, combos.Select(c => (int)combo.Invoke(game, new object[] { c })).ToArray());
-		Engine.PressKey(KeyCode.Escape);
-		Engine.Frame();
-		Assert.Equal("FreeMode", Application.loadedLevelName);
+		Assert.Equal(pays, ComboPays(game, combos));
+		AssertBackGoesTo("FreeMode");
 	}
 }

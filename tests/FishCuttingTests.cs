@@ -26,11 +26,6 @@ public class FishCuttingTests : TestBase
 		Engine.Run(0.1f);
 	}
 
-	void Finish(int taps)
-	{
-		Assert.True(Engine.RunUntil(() => GameObject.Find("FinishButton(Clone)") != null, 8f));
-		for (int i = 0; i < taps; i++) { Engine.Click(GameObject.Find("FinishButton(Clone)").transform.Find("Button").gameObject); Engine.Frame(); }
-	}
 
 	[Fact]
 	public void FortyFishFeverSharkAndResult()
@@ -47,7 +42,7 @@ public class FishCuttingTests : TestBase
 			if (i == 10) Assert.True(game.sceneAudioController.FeverBgAudio.isPlaying);
 		}
 		Assert.True(Engine.RunUntil(() => Score == 40 + 25, 1f));
-		Finish(8);
+		TapFinish(8);
 		Assert.True(Engine.RunUntil(() => game.ui.lb_message.text == "FINISH SUCCESS", 4f));
 		Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "ResultScene", 6f));
 		Assert.Empty(Engine.exceptions);
@@ -101,7 +96,7 @@ public class FishCuttingTests : TestBase
 		Cut(false);
 		for (int i = 30; i < 40; i++) Cut();
 		Assert.Equal(1, game.sceneAudioController.FeverBgAudio.playCount);
-		Finish(7);
+		TapFinish(7);
 		Assert.True(Engine.RunUntil(() => game.ui.lb_message.text == "FINISH FAIL", 4f));
 		Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "ResultScene", 6f));
 		Assert.Equal(39 + 12 + 2, User.gameScore);
@@ -119,12 +114,9 @@ public class FishCuttingTests : TestBase
 	public void ComboTableGradesAndBack()
 	{
 		Open();
-		var combo = typeof(FishCuttingManager).GetMethod("GetComboToScore", BindingFlags.NonPublic | BindingFlags.Instance);
 		int[] combos = { 3, 4, 8, 12, 40 };
-		Assert.Equal(new[] { 0, 1, 2, 4, 25 }, combos.Select(c => (int)combo.Invoke(game, new object[] { c })).ToArray());
+		Assert.Equal(new[] { 0, 1, 2, 4, 25 }, ComboPays(game, combos));
 		Assert.Equal(new[] { "S", "E", "F" }, new float[] { 60, 10, 9 }.Select(game.GetGrade).ToArray());
-		Engine.PressKey(KeyCode.Escape);
-		Engine.Frame();
-		Assert.Equal("FreeMode", Application.loadedLevelName);
+		AssertBackGoesTo("FreeMode");
 	}
 }

@@ -109,8 +109,6 @@ public class MarbleTests : TestBase
 			game.StartCoroutine("moveSelectScene");
 			Assert.Equal(grade, User.gameGrade);
 		}
-		Engine.PressKey(KeyCode.Escape);
-		Engine.Frame();
-		Assert.Equal("StroyMode", Application.loadedLevelName);
+		AssertBackGoesTo("StroyMode");
 	}
 }

@@ -98,8 +98,6 @@ public class MatchActionTests : TestBase
 
 		Engine.Reset();
 		Open();
-		Engine.PressKey(KeyCode.Escape);
-		Engine.Frame();
-		Assert.Equal("FreeMode", Application.loadedLevelName);
+		AssertBackGoesTo("FreeMode");
 	}
 }

@@ -128,16 +128,13 @@ public class OdangTests : TestBase
 	public void ComboTableGradesAndBack()
 	{
 		Open(1);
-		var combo = typeof(GameManagerOdang).GetMethod("GetComboToScore", BindingFlags.NonPublic | BindingFlags.Instance);
 		int[] combos = { 2, 3, 6, 9, 12, 15, 16, 18, 21 };
 		int[] pays = { 0, 1, 2, 4, 5, 12, 8, 10, 0 };
-		for (int i = 0; i < combos.Length; i++) Assert.Equal(pays[i], (int)combo.Invoke(game, new object[] { combos[i] }));
+		Assert.Equal(pays, ComboPays(game, combos));
 		Assert.Equal("S", game.GetGrade(30));
 		Assert.Equal("E", game.GetGrade(5));
 		Assert.Equal("F", game.GetGrade(4));
 		User.SetGameMode(1);
-		Engine.PressKey(KeyCode.Escape);
-		Engine.Frame();
-		Assert.Equal("StroyMode", Application.loadedLevelName);
+		AssertBackGoesTo("StroyMode");
 	}
 }

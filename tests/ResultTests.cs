@@ -54,9 +54,7 @@ public class ResultTests : TestBase
 		User.SetGameMode(1);
 		PlayScoreResult(3, 2, 40, 40f);
 		Engine.Run(2.6f);
-		Engine.PressKey(KeyCode.Escape);
-		Engine.Frame();
-		Assert.Equal("StroyMode", Application.loadedLevelName);
+		AssertBackGoesTo("StroyMode");
 	}
 
 	[Fact]

@@ -97,9 +97,7 @@ public class SkewerTests : TestBase
 		Assert.Equal("FINISH FAIL", game.barForScore.ui.lb_message.text);
 		Assert.Equal(-1, game.scoreCount);
 
-		Engine.PressKey(KeyCode.Escape);
-		Engine.Frame();
-		Assert.Equal("FreeMode", Application.loadedLevelName);
+		AssertBackGoesTo("FreeMode");
 	}
 
 	[Fact]

@@ -27,6 +27,28 @@ public abstract class TestBase
 
 	protected static UserDataManager User { get { return Singleton<UserDataManager>.Instance; } }
 
+	/// <summary>Waits for the finish button the game builds, then taps it that many times, a frame apart.</summary>
+	protected static void TapFinish(int taps)
+	{
+		Assert.True(Engine.RunUntil(() => GameObject.Find("FinishButton(Clone)") != null, 8f));
+		for (int i = 0; i < taps; i++) { Engine.Click(GameObject.Find("FinishButton(Clone)").transform.Find("Button").gameObject); Engine.Frame(); }
+	}
+
+	/// <summary>What the game's private GetComboToScore pays for each combo.</summary>
+	protected static int[] ComboPays(object game, params int[] combos)
+	{
+		var pay = game.GetType().GetMethod("GetComboToScore", BindingFlags.NonPublic | BindingFlags.Instance);
+		return System.Array.ConvertAll(combos, c => (int)pay.Invoke(game, new object[] { c }));
+	}
+
+	/// <summary>Back on Android leaves for the given menu.</summary>
+	protected static void AssertBackGoesTo(string scene)
+	{
+		Engine.PressKey(KeyCode.Escape);
+		Engine.Frame();
+		Assert.Equal(scene, Application.loadedLevelName);
+	}
+
 	/// <summary>Registers the scene's builder, loads it and runs its first frame, where Start runs.</summary>
 	protected static void Load(string scene, System.Action build)
 	{

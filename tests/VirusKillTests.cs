@@ -40,7 +40,7 @@ public class VirusKillTests : TestBase
 	{
 		Assert.True(Engine.RunUntil(() => GameObject.Find("FinishButton(Clone)") != null, 8f));
 		Assert.Equal("m_king", game.GetComponentsInChildren<UISprite>().Single(s => s.tag == "king").spriteName);
-		for (int i = 0; i < taps; i++) { Engine.Click(GameObject.Find("FinishButton(Clone)").transform.Find("Button").gameObject); Engine.Frame(); }
+		TapFinish(taps);
 	}
 
 	[Fact]
@@ -106,11 +106,8 @@ public class VirusKillTests : TestBase
 	public void ComboTableGradesAndBack()
 	{
 		Open();
-		var combo = typeof(VirusKillManager).GetMethod("GetComboToScore", BindingFlags.NonPublic | BindingFlags.Instance);
 		int[] combos = { 9, 10, 20, 30, 100, 110, 120 };
-		Assert.Equal(new[] { 0, 1, 2, 4, 25, 0, 30 }, combos.Select(c => (int)combo.Invoke(game, new object[] { c })).ToArray());
-		Engine.PressKey(KeyCode.Escape);
-		Engine.Frame();
-		Assert.Equal("FreeMode", Application.loadedLevelName);
+		Assert.Equal(new[] { 0, 1, 2, 4, 25, 0, 30 }, ComboPays(game, combos));
+		AssertBackGoesTo("FreeMode");
 	}
 }
