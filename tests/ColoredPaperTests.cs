@@ -92,10 +92,7 @@ public class ColoredPaperTests : TestBase
 		Open();
 		Engine.Run(1.6f);
 		Answer();
-		Assert.True(Engine.RunUntil(() => game.ui.lb_message.text == "Time Out", 31f));
-		Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "ResultScene", 6f));
-		Assert.Equal(0, User.gameScore);
-		Assert.Equal("F", User.gameGrade);
+		AssertTimeOut(game.ui.lb_message, "Time Out", 31f);
 	}
 
 	[Fact]

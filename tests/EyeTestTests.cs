@@ -112,10 +112,7 @@ public class EyeTestTests : TestBase
 		Engine.Reset();
 		User.SetGameMode(1);
 		Start();
-		Assert.True(Engine.RunUntil(() => game.ui.lb_message.text == "Time Out", 31f));
-		Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "ResultScene", 6f));
-		Assert.Equal(0, User.gameScore);
-		Assert.Equal("F", User.gameGrade);
+		AssertTimeOut(game.ui.lb_message, "Time Out", 31f);
 	}
 
 	[Fact]

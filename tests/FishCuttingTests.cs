@@ -105,9 +105,7 @@ public class FishCuttingTests : TestBase
 		User.SetGameMode(1);
 		Open();
 		game.seconds = 3;
-		Assert.True(Engine.RunUntil(() => game.ui.lb_message.text == "Time Out", 8f));
-		Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "ResultScene", 6f));
-		Assert.Equal(0, User.gameScore);
+		AssertTimeOut(game.ui.lb_message, "Time Out", 8f);
 	}
 
 	[Fact]

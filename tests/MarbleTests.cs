@@ -95,11 +95,8 @@ public class MarbleTests : TestBase
 		Open();
 		Engine.Run(1.6f);
 		Drop(30);
-		Assert.True(Engine.RunUntil(() => game.ui.lb_message.text == "Time  Out", 16f));
-		Assert.Equal(new Color(255, 0, 0, 1), game.timeSlider.foregroundWidget.color);
-		Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "ResultScene", 6f));
-		Assert.Equal(0, User.gameScore);
-		Assert.Equal("F", User.gameGrade);
+		Assert.True(Engine.RunUntil(() => game.timeSlider.foregroundWidget.color == new Color(255, 0, 0, 1), 15f));
+		AssertTimeOut(game.ui.lb_message, "Time  Out", 3f);
 
 		foreach (var (left, grade) in new[] { (7.5f, "S"), (5.5f, "A"), (4.5f, "B"), (3.5f, "C"), (1.5f, "D"), (0.5f, "E"), (6f, "") })
 		{

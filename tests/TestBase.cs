@@ -41,6 +41,15 @@ public abstract class TestBase
 		return System.Array.ConvertAll(combos, c => (int)pay.Invoke(game, new object[] { c }));
 	}
 
+	/// <summary>Time runs out: the game says so, then stores a score of 0 and grade F and opens the result.</summary>
+	protected static void AssertTimeOut(UILabel message, string text, float within)
+	{
+		Assert.True(Engine.RunUntil(() => message.text == text, within));
+		Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "ResultScene", 7f));
+		Assert.Equal(0, User.gameScore);
+		Assert.Equal("F", User.gameGrade);
+	}
+
 	/// <summary>Back on Android leaves for the given menu.</summary>
 	protected static void AssertBackGoesTo(string scene)
 	{

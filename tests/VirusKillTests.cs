@@ -97,9 +97,7 @@ public class VirusKillTests : TestBase
 		User.SetGameMode(1);
 		Open();
 		game.seconds = 2;
-		Assert.True(Engine.RunUntil(() => game.ui.lb_message.text == "Time Out", 6f));
-		Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "ResultScene", 7f));
-		Assert.Equal(0, User.gameScore);
+		AssertTimeOut(game.ui.lb_message, "Time Out", 6f);
 	}
 
 	[Fact]
