@@ -857,7 +857,7 @@ public class EyeTestManager : MonoBehaviour
         scoreCount += GetComboToScore(comboCount);
         comboCount = 0;
         feverCount = 0;
-        isRed = isYellow = isBlue = false;
+        isRed = isYellow = isBlue = currentItemIndex == 50;
        
     }
 

@@ -19,13 +19,13 @@ public class EyeTestTests : TestBase
 
 	/// <summary>Presses the button for the way the current symbol faces (or a wrong one), then waits
 	/// until the chart and hand have moved, as a player would before the next answer.</summary>
-	void Answer(bool right = true)
+	void Answer(bool right = true, float wait = 0.3f)
 	{
 		string[] directions = { "left", "center", "right" };
 		string[] buttons = { "Red", "Yellow", "Blue" };
 		int index = System.Array.IndexOf(directions, Current().tag);
 		Engine.Click(game.buttonPrefab.transform.Find(buttons[right ? index : (index + 1) % 3]).gameObject);
-		Engine.Run(0.3f);
+		Engine.Run(wait);
 	}
 
 	void Start()
@@ -104,9 +104,14 @@ public class EyeTestTests : TestBase
 		Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "ResultScene", 6f));
 		Assert.Equal(beforeFinish, User.gameScore);
 
+		// The 50th answer given while a wrong answer's shake runs: the buttons stay locked after it.
 		Engine.Reset();
 		Start();
-		for (int i = 0; i < 50; i++) Answer();
+		for (int i = 0; i < 49; i++) Answer();
+		Answer(false, Engine.deltaTime);
+		Answer();
+		Engine.Click(game.buttonPrefab.transform.Find("Blue").gameObject);
+		Assert.Empty(Engine.exceptions);
 		Assert.True(Engine.RunUntil(() => game.ui.lb_message.text == "FINISH FAIL", 10f));
 
 		Engine.Reset();
