@@ -890,8 +890,6 @@ public class ColoredPaperManager : MonoBehaviour {
                 {
                     gamebg.color = Color.white;
                     ui.UpdateMessage("FINISH SUCCESS");
-                    // A successful finish adds a flat 5, as in the other games.
-                    scoreCount += 5;
                     Destroy(coloredPapers[coloredPapers.Count - 1]);
                     coloredPapers.RemoveAt(coloredPapers.Count - 1);
                     isBlue = isRed = isYellow = true;

@@ -49,8 +49,8 @@ public class ColoredPaperTests : TestBase
 		Assert.True(game.frog.enabled);
 		Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "ResultScene", 8f));
 		Assert.Empty(Engine.exceptions);
-		Assert.Equal(19 + 5 + 5, User.gameScore);
-		Assert.Equal("A", User.gameGrade);
+		Assert.Equal(19 + 5, User.gameScore);
+		Assert.Equal("B", User.gameGrade);
 		Assert.InRange(User.gameTime, 5f, 7f);
 		Assert.Equal(1, game.sceneAudioController.FeverBgAudio.playCount);
 	}
