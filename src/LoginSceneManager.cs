@@ -248,7 +248,7 @@ public class LoginSceneManager : MonoBehaviour {
 			if (!friendImages.ContainsKey(userId))
 			{
 				LoadPictureAPI(Util.GetPictureURL(userId, w:128, h:128), 
-					(Texture pictureTexture) => { if (pictureTexture != null) friendImages.Add(userId, pictureTexture); } );                  
+					(Texture pictureTexture) => { if (pictureTexture != null) friendImages[userId] = pictureTexture; } );                  
 			}
 			
 		}

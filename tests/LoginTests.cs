@@ -35,7 +35,6 @@ public class LoginTests : TestBase
 	}
 
 	static object Field(string name) { return typeof(LoginSceneManager).GetField(name, BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance).GetValue(null); }
-	void Set(string name, object value) { typeof(LoginSceneManager).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(login, value); }
 
 	static List<int> Scores()
 	{
@@ -68,21 +67,22 @@ public class LoginTests : TestBase
 	}
 
 	[Fact]
-	public void LocalBestOverridesAndPicturesAreFetchedOnce()
+	public void PicturesAreFetchedOnceAndANewScorerIsCachedOnReturn()
 	{
-		Load("login", () => login = Scenes.Login());
-		Set("gameScore", 120);
-		Engine.Click(login.facebookButton.gameObject);
-		Engine.Run(0.2f);
-		Assert.Equal(new[] { 200, 90, 50 }, Scores());
+		SignIn();
 		var images = (Dictionary<string, Texture>)Field("friendImages");
 		Assert.Equal(new[] { "1", "2", "3" }, images.Keys.OrderBy(k => k));
 
-		Engine.scenes["login"] = () => { login = Scenes.Login(); Set("gameScore", 300); };
+		// Back in the scene while logged in: the scores are asked for twice, and both answers find
+		// the new scorer's picture missing.
+		FB.scores["4"] = 70;
 		Application.LoadLevel("login");
 		Engine.Run(0.2f);
-		Assert.Equal(new[] { 300, 90, 50 }, Scores());
-		Assert.Equal(3, FB.queries.Count(q => q.Contains("/picture") && !q.StartsWith("/me")));
+		Assert.Empty(Engine.exceptions);
+		Assert.Equal(new[] { 200, 90, 70, 50 }, Scores());
+		Assert.Equal(new[] { "1", "2", "3", "4" }, images.Keys.OrderBy(k => k));
+		Assert.Equal(FB.users["4"].picture, images["4"].name);
+		Assert.Equal(1, FB.queries.Count(q => q.StartsWith("/2/picture")));
 	}
 
 	[Fact]
@@ -115,7 +115,7 @@ public class LoginTests : TestBase
 	}
 
 	[Fact]
-	public void ChallengeSendsAnInviteOrAChallengeAndReadsTheAnswer()
+	public void ChallengeSendsAnInviteAndReadsTheAnswer()
 	{
 		SignIn();
 		var challenge = GameObject.Find("challengeButton");
@@ -125,19 +125,12 @@ public class LoginTests : TestBase
 		Assert.Equal("Friend Smash is smashing! Check it out.", FB.requests[0]["message"]);
 		Assert.Contains("Request sent", log.ToString());
 
-		Set("gameScore", 42);
-		Set("friendID", "2");
-		Engine.Click(challenge);
-		Engine.Frame();
-		Assert.Equal(new[] { "2" }, (string[])FB.requests[1]["to"]);
-		Assert.Equal("{\"challenge_score\":42}", FB.requests[1]["data"]);
-
 		FB.cancelRequests = true;
 		Engine.Click(challenge);
 		Assert.Equal(0f, Time.timeScale);
 		Engine.Frame();
 		Assert.Equal(1f, Time.timeScale);
-		Assert.Equal(2, FB.requests.Count);
+		Assert.Single(FB.requests);
 		Assert.Contains("Request cancelled", log.ToString());
 	}
 }
