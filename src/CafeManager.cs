@@ -686,6 +686,7 @@ public class CafeManager : MonoBehaviour
 		GameEnd ();
 
 		scoreCount = 0;
+		comboCount = 0;
 		StartCoroutine ("moveSelectScene");
 		yield return null;
 	}
@@ -961,6 +962,7 @@ public class CafeManager : MonoBehaviour
 	private IEnumerator redayFinish ()
 	{
 		PlayTimeStop ();
+		CancelInvoke ("FeverEnd");
 		FeverEnd ();
 		scoreCount += GetComboToScore (comboCount);
 		comboCount = 0;
@@ -990,7 +992,8 @@ public class CafeManager : MonoBehaviour
 		LeanTween.move (finishEffect.gameObject, new Vector3 (-7.0f, 0.6f, 0f), 0.5f).setEase (LeanTweenType.easeInBack).setDelay (1.2f);
 		LeanTween.move (finishText.gameObject, new Vector3 (-7.0f, 0.6f, 0f), 0.5f).setEase (LeanTweenType.easeInBack).setDelay (1.2f);
 
-		isRed = isYellow = isBlue = false;
+		// The colour buttons stay locked for the final order; only the finish button answers it.
+		isRed = isYellow = isBlue = true;
 		StartCoroutine ("finishAnimation");
 	}
 

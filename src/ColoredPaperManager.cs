@@ -637,6 +637,7 @@ public class ColoredPaperManager : MonoBehaviour {
     IEnumerator redayFinish()
     {
         PlayTimeStop();
+        CancelInvoke("FeverEnd");
         FeverEnd();
         scoreCount += GetComboToScore(comboCount);
         comboCount = 0;
@@ -832,6 +833,7 @@ public class ColoredPaperManager : MonoBehaviour {
                 isBlue = isRed = isYellow = true;
                 ui.UpdateMessage("Time Out");
                 scoreCount = 0;
+                comboCount = 0;
                 StartCoroutine("moveSelectScene");
                 break;
             }

@@ -448,8 +448,8 @@ public class EyeTestManager : MonoBehaviour
 
     void RedButtonClick()
     {
-        // Only one press per colour is accepted while the timer runs. moveHand or Shake clears the
-        // flag when that press has been handled.
+        // Only one press per colour is accepted while the timer runs, and a right answer locks all
+        // three. moveHand or Shake clears the flags when that press has been handled.
         if (!isRed && isTimer)
         {
             QuiescenceTime = 0;
@@ -528,6 +528,8 @@ public class EyeTestManager : MonoBehaviour
             {
                 scoreCount += 2;
             }
+            // A second colour pressed while the chart and hand move would start a second move.
+            isRed = isYellow = isBlue = true;
             // All buttons are locked at the last item so no press can index past the end of
             // visionItems.
             if (currentItemIndex == 50)
@@ -661,6 +663,7 @@ public class EyeTestManager : MonoBehaviour
     /// </summary>
     IEnumerator redayFinish()
     {
+        CancelInvoke("FeverEnd");
         FeverEnd();
         PlayTimeStop();
         scoreCount += GetComboToScore(comboCount);
@@ -881,6 +884,7 @@ public class EyeTestManager : MonoBehaviour
                 ui.UpdateMessage("Time Out");
                 PlaySound((int)EYETESTSOUND.FINISH_FAIL);
                 scoreCount = 0;
+                comboCount = 0;
                 StartCoroutine("moveSelectScene");
                 break;
             }

@@ -483,6 +483,7 @@ public class FishCuttingManager : MonoBehaviour {
 	/// </summary>
 	IEnumerator redayFinish(){
 		
+		CancelInvoke("FeverEnd");
 		FeverEnd();
 		PlayTimeStop();
 		
@@ -1100,8 +1101,8 @@ public class FishCuttingManager : MonoBehaviour {
 	/// </summary>
 	IEnumerator moveSelectScene(){
 		QuiescenceTime = 0;
-		// Banks whatever combo is still open. On timeout, scoreCount was already set to 0 before
-		// this runs.
+		// Banks whatever combo is still open. On timeout, scoreCount and comboCount were already set
+		// to 0 before this runs.
 		scoreCount += GetComboToScore(comboCount);
 		Debug.Log("grade : " + GetGrade(scoreCount) + ", " + scoreCount + ", " + isRed);
 		
@@ -1376,6 +1377,7 @@ public class FishCuttingManager : MonoBehaviour {
 				isFeverCheck = false;
 				isBlue = isRed = isYellow = true;
 				scoreCount = 0;
+				comboCount = 0;
 				StartCoroutine("moveSelectScene");
 				break;
 			}

@@ -651,7 +651,8 @@ public class GameManagerOdang : MonoBehaviour
 	IEnumerator redayFinish()
 	{
 		// FeverEnd runs even when no fever is active, to reset the sprites, restart normal music
-		// and zero feverCount.
+		// and zero feverCount; the pending FeverEnd of a running fever is cancelled.
+		CancelInvoke("FeverEnd");
 		FeverEnd();
 		// The combo left over from the last drop is banked, since no later miss or timeout will do
 		// it.

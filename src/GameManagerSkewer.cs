@@ -380,6 +380,7 @@ public class GameManagerSkewer : MonoBehaviour
     IEnumerator redayFinish()
     {
        Debug.Log("???????");
+       CancelInvoke("FeverEnd");
        FeverEnd();
        boardFinish.enabled = true;
        scoreBG.enabled = false;

@@ -887,6 +887,7 @@ public class VirusKillManager : MonoBehaviour
 				PlaySound ((int)VIRUSSOUND.FINISH_FAIL);
 				
 				scoreCount = 0;
+				comboCount = 0;
 				StartCoroutine ("moveSelectScene");
 				break;
 				

@@ -83,6 +83,9 @@ public class CafeTests : TestBase
 	{
 		Open();
 		for (int i = 0; i < 40; i++) Serve();
+		// The colour buttons stay locked for the final order: a tap before the finish button does nothing.
+		var yellow = game.buttonPrefab.transform.Find("Yellow").gameObject;
+		Assert.True(Engine.RunUntil(() => { Engine.Click(yellow); return GameObject.Find("FinishButton(Clone)") != null; }, 8f));
 		Finish(9);
 		Assert.True(Engine.RunUntil(() => game.ui.lb_message.text == "FINISH FAIL", 4f));
 		Assert.True(Engine.RunUntil(() => Application.loadedLevelName == "ResultScene", 6f));
@@ -91,8 +94,9 @@ public class CafeTests : TestBase
 		Engine.Reset();
 		User.SetGameMode(1);
 		Open();
-		game.seconds = 2;
-		AssertTimeOut(game.ui.lb_message, "Time Out", 6f);
+		for (int i = 0; i < 4; i++) Serve();
+		game.seconds = 0.05f;
+		AssertTimeOut(game.ui.lb_message, "Time Out", 1f);
 	}
 
 	[Fact]

@@ -91,8 +91,9 @@ public class ColoredPaperTests : TestBase
 		User.SetGameMode(1);
 		Open();
 		Engine.Run(1.6f);
-		Answer();
-		AssertTimeOut(game.ui.lb_message, "Time Out", 31f);
+		for (int i = 0; i < 4; i++) Answer();
+		game.seconds = 0.1f;
+		AssertTimeOut(game.ui.lb_message, "Time Out", 1f);
 	}
 
 	[Fact]

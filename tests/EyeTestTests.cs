@@ -91,6 +91,18 @@ public class EyeTestTests : TestBase
 		Engine.Run(5f);
 		Answer();
 		Assert.Equal(18 + 2 + 1, Score);
+
+		// Two different right answers pressed a frame apart: the second waits until the chart has moved.
+		Engine.Reset();
+		Start();
+		var items = game.visionItemPanel.GetComponentsInChildren<UISprite>();
+		int k = 0;
+		for (; items[k].tag == items[k + 1].tag; k++) Answer();
+		Answer(true, Engine.deltaTime);
+		Engine.Click(game.buttonPrefab.transform.Find(new[] { "Red", "Yellow", "Blue" }[System.Array.IndexOf(new[] { "left", "center", "right" }, items[k + 1].tag)]).gameObject);
+		Engine.Run(0.5f);
+		Assert.False(items[k]);
+		Assert.Equal((k + 1) + " Combo", game.ui.lb_combo.text);
 	}
 
 	[Fact]
@@ -117,7 +129,9 @@ public class EyeTestTests : TestBase
 		Engine.Reset();
 		User.SetGameMode(1);
 		Start();
-		AssertTimeOut(game.ui.lb_message, "Time Out", 31f);
+		for (int i = 0; i < 5; i++) Answer();
+		game.seconds = 0.1f;
+		AssertTimeOut(game.ui.lb_message, "Time Out", 1f);
 	}
 
 	[Fact]

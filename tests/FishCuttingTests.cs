@@ -104,8 +104,9 @@ public class FishCuttingTests : TestBase
 		Engine.Reset();
 		User.SetGameMode(1);
 		Open();
-		game.seconds = 3;
-		AssertTimeOut(game.ui.lb_message, "Time Out", 8f);
+		for (int i = 0; i < 4; i++) Cut();
+		game.seconds = 0.1f;
+		AssertTimeOut(game.ui.lb_message, "Time Out", 1f);
 	}
 
 	[Fact]

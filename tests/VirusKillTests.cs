@@ -95,9 +95,10 @@ public class VirusKillTests : TestBase
 
 		Engine.Reset();
 		User.SetGameMode(1);
-		Open();
-		game.seconds = 2;
-		AssertTimeOut(game.ui.lb_message, "Time Out", 6f);
+		Start();
+		for (int i = 0; i < 10; i++) Kill();
+		game.seconds = 0.1f;
+		AssertTimeOut(game.ui.lb_message, "Time Out", 1f);
 	}
 
 	[Fact]

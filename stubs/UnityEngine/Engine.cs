@@ -81,7 +81,7 @@ namespace UnityEngine
 			foreach (var inv in invokes.ToList())
 			{
 				if (inv.frame >= frameCount || time < inv.due - 1e-6) continue;
-				invokes.Remove(inv);
+				if (!invokes.Remove(inv)) continue;
 				if (!inv.owner.destroyed) Call(inv.owner, inv.methodName, null, false);
 			}
 			CallAll("LateUpdate");

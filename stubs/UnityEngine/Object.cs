@@ -201,6 +201,7 @@ namespace UnityEngine
 		public void StopAllCoroutines() { Engine.StopRoutines(this, c => true); }
 
 		public void Invoke(string methodName, float time) { Engine.invokes.Add(new Engine.Invocation { owner = this, methodName = methodName, due = Engine.time + time, frame = Engine.frameCount }); }
+		public void CancelInvoke(string methodName) { Engine.invokes.RemoveAll(i => i.owner == (object)this && i.methodName == methodName); }
 
 		public static void print(object message) { Debug.Log(message); }
 	}
