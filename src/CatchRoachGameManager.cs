@@ -224,12 +224,13 @@ public class CatchRoachGameManager : MonoBehaviour {
 
 	/// <summary>
 	/// The beam collider is on for about one frame, long enough for Roach.OnCollisionEnter to
-	/// register a hit.
+	/// register a hit. A tap on another lane stops this routine by name, so the last one started
+	/// turns every beam off.
 	/// </summary>
 	IEnumerator IEnum_colliderSpot(Collider col){
 		col.enabled = true;
 		yield return new WaitForSeconds(.03f);
-		col.enabled = false;		
+		foreach(Collider beam in beams) beam.enabled = false;
 	}
 
 	public void AddScore(float score)

@@ -335,7 +335,7 @@ public class GameManagerOdang : MonoBehaviour
             // Stopping the combo timer here keeps it from paying out and clearing the combo while
             // this drop is being scored.
             StopCoroutine("CheckCombo");
-            if(!rightGoal && !leftGoal)
+            if(!rightGoal && !leftGoal && !middleGoal)
             {
 				Singleton<UserDataManager>.Instance.Vibration();
 				
@@ -978,9 +978,8 @@ public class GameManagerOdang : MonoBehaviour
 		int score = 0;
 
 		// Combo bonus is banded by thirds: 0–2 combos give 0, 3–5 give 1, 6–8 give 2, 9–11 give 4,
-		// 12–14 give 5, 15–17 give 8, 18–20 give 10; 21 or more falls outside every case and gives
-		// 0.
-		switch (comboCount/3)
+		// 12–14 give 5, 15–17 give 8, 18 or more give 10.
+		switch (Mathf.Min(comboCount/3, 6))
 		{
 		// 1점 획득
 		case 1: score = 1; break;

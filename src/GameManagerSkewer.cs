@@ -306,10 +306,9 @@ public class GameManagerSkewer : MonoBehaviour
 			
             foreach (SpriteRenderer child in tempTransforms)
             {
-                // Random.Range with int bounds excludes the upper bound, so type is 1..11 and
-                // sprites[0] (obj_01) is never chosen; sprites[11] is the highest index in the
-                // 12-slot array.
-                int type = Random.Range(1, MAX_IMAGE_SIZE);
+                // Random.Range with int bounds excludes the upper bound, so type is 0..11, every
+                // slot of the 12-slot array.
+                int type = Random.Range(0, MAX_IMAGE_SIZE);
                 child.sprite = sprites[type];
             }
 

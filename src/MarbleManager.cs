@@ -442,8 +442,8 @@ public class MarbleManager : MonoBehaviour
         star01.spriteName = listStar[0];
         // The scale is set in pixels because NGUI widgets use pixel sizes for their localScale.
         star01.transform.localScale = new Vector3(720,174,1);
-        barLeft.name = listBar[3];
-        barRight.name = listBar[3];
+        barLeft.spriteName = listBar[3];
+        barRight.spriteName = listBar[3];
         effectStar.atlas = fever01;
         effectStar.enabled = false;
     }

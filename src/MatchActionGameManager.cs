@@ -210,6 +210,8 @@ public class MatchActionGameManager : MonoBehaviour
 
         isTimerGoing = false;
         isGameOver = true;
+        // A quiz left unanswered takes no pick once the game is over.
+        isInputAvailabe = false;
 
         gradeString = GetGrade(score);
 

@@ -140,14 +140,19 @@ public class UISceneAudioController : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// The games call this every frame while time runs low; the clip starts again only once the
+    /// last play has ended, so the warnings do not pile up.
+    /// </summary>
     public void TimePlayOneShot(AudioClip clip)
     {
         if (!Singleton<UserDataManager>.Instance.isSound)
             return;
 
-        if (clip != null)
+        if (clip != null && !TimeAudio.isPlaying)
         {
-            TimeAudio.PlayOneShot(clip);
+            TimeAudio.clip = clip;
+            TimeAudio.Play();
         }
     }
 

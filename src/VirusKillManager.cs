@@ -669,15 +669,17 @@ public class VirusKillManager : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Removes the monster and its effect at the same index, so monsters and effects must stay the
-	/// same length and order. The colour flags are cleared at the start so the next press can begin
-	/// a new check while this animation is still playing.
+	/// Removes the monster and its effect found at index when it starts, so monsters and effects
+	/// must stay the same length and order. The colour flags are cleared at the start so the next
+	/// press can begin a new check while this animation is still playing; the dying monster loses
+	/// its colour tag so that check cannot match it again.
 	/// </summary>
 	IEnumerator monsterDieEffect (int index)
 	{
 		PlaySound ((int)VIRUSSOUND.SUCCESS);
 		isRed = isBlue = isYellow = false;
 		GameObject selectMonster = monsters [index];
+		selectMonster.tag = "Untagged";
 
 		iTween.ShakePosition (selectMonster, iTween.Hash ("x", 0.05f, "y", 0.05f, "time", 0.3f));
 		selectMonster.GetComponent<UISprite> ().spriteName = "m_" + currentColor + "_die";
@@ -700,10 +702,10 @@ public class VirusKillManager : MonoBehaviour
 		selectEffect.GetComponent<UISprite> ().spriteName = "effect_06";
 		
 		yield return new WaitForSeconds (0.001f);
-		DestroyObject (monsters [index]);
-		DestroyObject (effects [index]);
-		monsters.RemoveAt (index);
-		effects.RemoveAt (index);
+		DestroyObject (selectMonster);
+		DestroyObject (selectEffect);
+		monsters.Remove (selectMonster);
+		effects.Remove (selectEffect);
 		// The stage is refreshed only once the last monster of the wave is gone.
 		if (monsters.Count == 0)
 			StartCoroutine ("monsterRefresh");

@@ -81,6 +81,11 @@ public class CatchRoachTests : TestBase
 		Engine.Run(0.15f);
 		Assert.Equal(3f, game.score);
 		Assert.Equal(2, game.combo);
+		Engine.Click(GameObject.Find("lane1"));
+		Engine.Frame();
+		Engine.Click(GameObject.Find("lane3"));
+		Engine.Run(0.1f);
+		Assert.False(game.beams[0].enabled || game.beams[2].enabled);
 
 		game.combo = 19;
 		var last = Spawn(false, 2.4f, 3);

@@ -91,12 +91,15 @@ public class MarbleTests : TestBase
 	[Fact]
 	public void TimeOutAndTheTimeBasedGrades()
 	{
+		User.isSound = true;
 		User.SetGameMode(1);
 		Open();
 		Engine.Run(1.6f);
 		Drop(30);
 		Assert.True(Engine.RunUntil(() => game.timeSlider.foregroundWidget.color == new Color(255, 0, 0, 1), 15f));
 		AssertTimeOut(game.ui.lb_message, "Time  Out", 3f);
+		Assert.Empty(game.sceneAudioController.TimeAudio.oneShots);
+		Assert.Equal(1, game.sceneAudioController.TimeAudio.playCount);
 
 		foreach (var (left, grade) in new[] { (7.5f, "S"), (5.5f, "A"), (4.5f, "B"), (3.5f, "C"), (1.5f, "D"), (0.5f, "E"), (6f, "") })
 		{

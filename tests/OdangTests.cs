@@ -129,7 +129,7 @@ public class OdangTests : TestBase
 	{
 		Open(1);
 		int[] combos = { 2, 3, 6, 9, 12, 15, 16, 18, 21 };
-		int[] pays = { 0, 1, 2, 4, 5, 12, 8, 10, 0 };
+		int[] pays = { 0, 1, 2, 4, 5, 12, 8, 10, 10 };
 		Assert.Equal(pays, ComboPays(game, combos));
 		Assert.Equal("S", game.GetGrade(30));
 		Assert.Equal("E", game.GetGrade(5));

@@ -34,7 +34,7 @@ public class SettingsTests : TestBase
 		title.sceneAudioController.TimePlayOneShot(title.sceneAudioController.AudioDatas[0].clip);
 		Assert.Equal(shots, general.oneShots.Count);
 		Assert.False(title.sceneAudioController.MainBgAudio.isPlaying);
-		Assert.Empty(title.sceneAudioController.TimeAudio.oneShots);
+		Assert.False(title.sceneAudioController.TimeAudio.isPlaying);
 
 		Engine.Click(title.VibrationOn.gameObject);
 		Assert.Equal("false", PlayerPrefs.GetString("vibration"));

@@ -81,6 +81,20 @@ public class VirusKillTests : TestBase
 		Assert.InRange(before - game.timeSlider.value, 1.2f / 30, 1.4f / 30);
 		Kill();
 		Assert.Equal("1 Combo", game.ui.lb_combo.text);
+
+		// The colour of a monster that is dying, pressed again at once: a miss, the others live.
+		Engine.Reset();
+		Start();
+		string single = null;
+		while (!Engine.RunUntil(() => Monsters().Length > 1 && (single = Colours.FirstOrDefault(c => Monsters().Count(m => m.tag == c) == 1)) != null, 3f)) Kill();
+		int living = Monsters().Length;
+		Press(single);
+		Engine.Frame();
+		Engine.Frame();
+		Press(single);
+		Engine.Run(0.2f);
+		Assert.Empty(Engine.exceptions);
+		Assert.Equal(living - 1, Monsters().Length);
 	}
 
 	[Fact]
