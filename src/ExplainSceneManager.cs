@@ -50,16 +50,18 @@ public class ExplainSceneManager : MonoBehaviour
 	{ 
 		if(isTest){
 			isTest = false;
-			Localization.language = "Korean";
+			Localization.language = currentLanguage;
 		}
 		// isEx is set by the second tap. Setting the language here makes the labels pick up the
 		// GAME_DESC key that was just assigned, and StageChange loads the game one second later.
+		// The switches end on the player's language.
 		if(isEx){
 			Debug.Log("uedate");
 			isEx = false;
 			isbgEx = true;
 			Localization.language = "English";
 			Localization.language = "Korean";
+			Localization.language = currentLanguage;
 			StartCoroutine("StageChange");
 		}
 		int touchCount = Input.touchCount;
@@ -182,14 +184,16 @@ public class ExplainSceneManager : MonoBehaviour
 	}
 	private void InitLanguage(){
 	
-		// Uses Android JNI only, so this fails outside an Android player.
-		AndroidJavaClass jc = new AndroidJavaClass("java/util/Locale");
-		AndroidJavaObject jo = jc.CallStatic<AndroidJavaObject>("getDefault");
-		AndroidJavaObject l = jc.GetStatic<AndroidJavaObject>("US");
-		currentSystemLanguage1 = jo.Call<string>("getDisplayLanguage",l);
-		AndroidJavaClass jc2 = new AndroidJavaClass("java/util/Locale");
-		AndroidJavaObject jo2 = jc2.CallStatic<AndroidJavaObject>("getDefault");
-		currentSystemLanguage2 = jo2.Call<string>("getLanguage");
+		// Android JNI exists only in an Android player; elsewhere the language falls back to Korean.
+		if(Application.platform == RuntimePlatform.Android){
+			AndroidJavaClass jc = new AndroidJavaClass("java/util/Locale");
+			AndroidJavaObject jo = jc.CallStatic<AndroidJavaObject>("getDefault");
+			AndroidJavaObject l = jc.GetStatic<AndroidJavaObject>("US");
+			currentSystemLanguage1 = jo.Call<string>("getDisplayLanguage",l);
+			AndroidJavaClass jc2 = new AndroidJavaClass("java/util/Locale");
+			AndroidJavaObject jo2 = jc2.CallStatic<AndroidJavaObject>("getDefault");
+			currentSystemLanguage2 = jo2.Call<string>("getLanguage");
+		}
 		// Any language other than English falls back to Korean.
 		if (currentSystemLanguage1.Equals("English") || currentSystemLanguage2.Equals ("en")) {
 			currentLanguage = "English";
@@ -198,8 +202,7 @@ public class ExplainSceneManager : MonoBehaviour
 		} else {
 			currentLanguage = "Korean";
 		}
-		// The language result is not applied. Update sets Korean on the next frame whatever
-		// currentLanguage holds.
+		// Update applies currentLanguage on the next frame.
 		isTest = true;
 	}
 	/// <summary>

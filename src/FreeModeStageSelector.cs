@@ -91,13 +91,16 @@ public class FreeModeStageSelector : MonoBehaviour
 	}
 	private void InitLanguage(){
 		
-		AndroidJavaClass jc = new AndroidJavaClass("java/util/Locale");
-		AndroidJavaObject jo = jc.CallStatic<AndroidJavaObject>("getDefault");
-		AndroidJavaObject l = jc.GetStatic<AndroidJavaObject>("US");
-		currentSystemLanguage1 = jo.Call<string>("getDisplayLanguage",l);
-		AndroidJavaClass jc2 = new AndroidJavaClass("java/util/Locale");
-		AndroidJavaObject jo2 = jc2.CallStatic<AndroidJavaObject>("getDefault");
-		currentSystemLanguage2 = jo2.Call<string>("getLanguage");
+		// Android JNI exists only in an Android player; elsewhere the language falls back to Korean.
+		if(Application.platform == RuntimePlatform.Android){
+			AndroidJavaClass jc = new AndroidJavaClass("java/util/Locale");
+			AndroidJavaObject jo = jc.CallStatic<AndroidJavaObject>("getDefault");
+			AndroidJavaObject l = jc.GetStatic<AndroidJavaObject>("US");
+			currentSystemLanguage1 = jo.Call<string>("getDisplayLanguage",l);
+			AndroidJavaClass jc2 = new AndroidJavaClass("java/util/Locale");
+			AndroidJavaObject jo2 = jc2.CallStatic<AndroidJavaObject>("getDefault");
+			currentSystemLanguage2 = jo2.Call<string>("getLanguage");
+		}
 		if (currentSystemLanguage1.Equals("English")|| currentSystemLanguage2.Equals ("en")) {
 			currentLanguage = "English";
 			currentLanguageText = "eng";
@@ -312,19 +315,19 @@ public class FreeModeStageSelector : MonoBehaviour
 			stageGrade08.enabled = true;
 		}
 
-		// The values are ints, so a range such as 14<x<15 can never match. Only 15 or more, or
-		// less than 9, set a sprite; anything from 9 to 14 keeps the default sprite.
+		// The stored value is the time cut to whole seconds, so 14 stands for 14.x and gets the
+		// grade MarbleManager gives 14<x<15; the bands match MarbleManager's.
 		if(resultSeconds >= 15 ){
 			stageGrade08.spriteName = "f";
-		}else if(resultSeconds <15 && resultSeconds > 14  ){
+		}else if(resultSeconds <15 && resultSeconds >= 14  ){
 			stageGrade08.spriteName = "e";
-		}else if(resultSeconds <14 && resultSeconds > 13){
+		}else if(resultSeconds <14 && resultSeconds >= 13){
 			stageGrade08.spriteName = "d";
-		}else if(resultSeconds <12 && resultSeconds > 11){
+		}else if(resultSeconds <13 && resultSeconds >= 11){
 			stageGrade08.spriteName = "c";
-		}else if(resultSeconds <11 && resultSeconds > 10){
+		}else if(resultSeconds <11 && resultSeconds >= 10){
 			stageGrade08.spriteName = "b";
-		}else if(resultSeconds <10 && resultSeconds > 9){
+		}else if(resultSeconds <10 && resultSeconds >= 9){
 			stageGrade08.spriteName = "a";
 		}else if(resultSeconds <9){
 			stageGrade08.spriteName = "s";

@@ -17,6 +17,7 @@ public class LoginSceneManager : MonoBehaviour {
 	int highScore;
 	string friendID;
 	bool haveUserPicture;
+	int profileRetries;
 
 	public UIButton facebookButton;
 	public UITexture myTexture;
@@ -162,8 +163,9 @@ public class LoginSceneManager : MonoBehaviour {
 		Debug.Log ("APICallback");
 		if (result.Error != null) {
 			Debug.LogError(result.Error);
-			// On error the same request is sent again, with no limit on attempts.
-			FB.API(meQueryString, Facebook.HttpMethod.GET, APICallback);
+			// On error the same request is sent again, up to three times.
+			if (profileRetries++ < 3)
+				FB.API(meQueryString, Facebook.HttpMethod.GET, APICallback);
 			return;
 		}
 		

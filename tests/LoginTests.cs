@@ -112,6 +112,13 @@ public class LoginTests : TestBase
 		Engine.Run(0.2f);
 		Assert.Equal(3, FB.queries.Count(q => q.StartsWith("/app/scores")));
 		Assert.Equal(new[] { 200, 90, 50 }, Scores());
+
+		// A profile request that keeps failing is sent again three times, then given up.
+		int asked = FB.queries.Count(q => q.StartsWith("/v2.0/me"));
+		FB.failOnce.AddRange(Enumerable.Repeat("/v2.0/me", 10));
+		Application.LoadLevel("login");
+		Engine.Run(1f);
+		Assert.Equal(asked + 4, FB.queries.Count(q => q.StartsWith("/v2.0/me")));
 	}
 
 	[Fact]

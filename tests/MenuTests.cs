@@ -122,6 +122,16 @@ public class MenuTests : TestBase
 			Assert.Equal(i + 1, User.currentStage);
 			Assert.Equal(types[i], User.gameType);
 		}
+
+		// Off an Android player the list still fills; stage 8's stored whole seconds get their grade.
+		Engine.Reset();
+		Application.platform = RuntimePlatform.WindowsEditor;
+		PlayerPrefs.SetInt("Game_Grade08", 12);
+		Load("FreeMode", () => list = Scenes.FreeMode());
+		Engine.Frame();
+		Assert.Empty(Engine.exceptions);
+		Assert.Equal("Hotdog Skewer", list.stage01.GetComponent<UILabel>().text);
+		Assert.Equal("c", list.stageGrade08.spriteName);
 	}
 
 	[Fact]
@@ -129,8 +139,12 @@ public class MenuTests : TestBase
 	{
 		User.currentStage = 4;
 		ExplainSceneManager explain = null;
-		Load("ExplainScene", () => explain = Scenes.Explain());
+		var culture = System.Globalization.CultureInfo.CurrentCulture;
+		System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("en-US");
+		try { Load("ExplainScene", () => explain = Scenes.Explain()); }
+		finally { System.Globalization.CultureInfo.CurrentCulture = culture; }
 		Engine.Frame();
+		Assert.Equal("English", Localization.language);
 		Assert.Equal("Catch Roach", explain.title.text);
 		Assert.Equal("Fire the lane beams to squash the roaches.", explain.description.text);
 		Assert.Equal("game_4", explain.currentGameSprite.sprite.name);
@@ -144,6 +158,7 @@ public class MenuTests : TestBase
 		Assert.False(explain.titleLabel.gameObject.activeSelf);
 		Assert.Equal("game_ex_4", explain.spriteBackground.sprite.name);
 		Assert.StartsWith("Tap a lane", explain.description.text);
+		Assert.Equal("English", Localization.language);
 		Assert.Equal("ExplainScene", Application.loadedLevelName);
 		Engine.Run(1f);
 		Assert.Equal("catchRoach", Application.loadedLevelName);
@@ -166,5 +181,15 @@ public class MenuTests : TestBase
 			Engine.Run(1f);
 			Assert.Equal(scenes[stage - 1], Application.loadedLevelName);
 		}
+
+		// Off an Android player the explanation still starts and opens the game.
+		Engine.Reset();
+		Application.platform = RuntimePlatform.WindowsEditor;
+		User.currentStage = 1;
+		Load("ExplainScene", () => Scenes.Explain());
+		Engine.Run(2.1f);
+		Engine.Tap();
+		Engine.Run(1.1f);
+		Assert.Equal("GameSkewer", Application.loadedLevelName);
 	}
 }

@@ -116,11 +116,16 @@ namespace UnityEngine
 		public static int NameToLayer(string layerName) { return Array.IndexOf(names, layerName); }
 	}
 
-	/// <summary>The device's Java bridge; only java/util/Locale is answered, from .NET's current culture.</summary>
+	/// <summary>The device's Java bridge; only java/util/Locale is answered, from .NET's current culture.
+	/// Off an Android player there is no Java VM, and making a bridge object throws.</summary>
 	public class AndroidJavaObject
 	{
 		internal CultureInfo culture;
-		internal AndroidJavaObject(CultureInfo culture) { this.culture = culture; }
+		internal AndroidJavaObject(CultureInfo culture)
+		{
+			if (Application.platform != RuntimePlatform.Android) throw new Exception("JNI: no Java VM off an Android player");
+			this.culture = culture;
+		}
 		public T Call<T>(string methodName, params object[] args)
 		{
 			if (methodName == "getLanguage") return (T)(object)culture.TwoLetterISOLanguageName;
