@@ -318,6 +318,10 @@ public class LoginSceneManager : MonoBehaviour {
 		if (result != null)
 		{
 			var responseObject = Json.Deserialize(result.Text) as Dictionary<string, object>;
+			if (responseObject == null)
+			{
+				return;
+			}
 			object obj = 0;
 			// "cancelled" is checked first, so a response carrying both keys is treated as
 			// cancelled.
