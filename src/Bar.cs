@@ -46,7 +46,7 @@ public class Bar : MonoBehaviour {
 		// Makes five pooled particles, one for each burst position in Particles.
 		for(int i =0; i<5;i++)
 		{
-			GameObject p = NGUITools.AddChild(particlePanel,particle) as GameObject;
+			GameObject p = NGUITools.AddChild(particlePanel,particle);
 			p.transform.parent = particlePanel.transform;
 			p.transform.localScale = new Vector3(1,1,1);
 			p.transform.position = new Vector3(0,0,0);

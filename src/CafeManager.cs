@@ -376,7 +376,7 @@ public class CafeManager : MonoBehaviour
 			if (ui.name == "Button") {
 				// The prefab's "Button" sprite sends its clicks to FinishButtonClick on this
 				// object.
-				UIButtonMessage uiMessage =  (ui.GetComponent<UIButtonMessage>() as UIButtonMessage); 
+				UIButtonMessage uiMessage =  ui.GetComponent<UIButtonMessage>(); 
 				uiMessage.target = gameObject;
 				uiMessage.functionName = "FinishButtonClick";
 				

@@ -64,7 +64,6 @@ public class ExplainSceneManager : MonoBehaviour
 			Localization.language = currentLanguage;
 			StartCoroutine("StageChange");
 		}
-		int touchCount = Input.touchCount;
 		
 		if(Input.touchCount>0){
 			if(Input.GetTouch(0).phase == TouchPhase.Ended){

@@ -705,7 +705,6 @@ public class FishCuttingManager : MonoBehaviour {
 	private GameObject makeFishItem(GameObject obj, int index){
 		
 		string tag = string.Empty;
-		float posX = 0;
 
 		// The fish_0N fields are reused for every fish. They only hold the most recent prefab's
 		// pieces.

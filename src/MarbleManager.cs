@@ -716,7 +716,6 @@ public class MarbleManager : MonoBehaviour
         bottleCase.transform.position = new Vector3(0, 1.5f, 0);
         PlaySound((int)MARBLESOUND.MOVE);
         yield return new WaitForSeconds(1);
-        float time = 0;
         if (isSuccess) 
         {
             Vector3 targetPos = new Vector3(0,0.19f,0);

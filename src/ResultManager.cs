@@ -251,7 +251,6 @@ public class ResultManager : MonoBehaviour {
 	}
 	
 	void Update () {
-		int a = Input.touchCount;
 		if (Input.touchCount > 0)
 		{
 			if (Input.GetTouch (0).phase == TouchPhase.Ended && isAnimation) { 

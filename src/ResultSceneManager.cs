@@ -91,7 +91,6 @@ public class ResultSceneManager : MonoBehaviour
 
 	void Update ()
 	{
-		int touchCount = Input.touchCount;
 		if (Input.touchCount > 0) {
 			if (Input.GetTouch (0).phase == TouchPhase.Ended) {
 				// isAnimation is set only after the rolling loop in ChangeScore ends, so touches
@@ -148,7 +147,6 @@ public class ResultSceneManager : MonoBehaviour
 		PlaySound ((int)RESULTSOUND.SCORE);
 		bool isChange = true;
 		float time = 0;
-		int i = 0;
 
 		int ranMin01 = 1;
 		int ranMin02 = 1;
