@@ -266,7 +266,7 @@ public class CafeManager : MonoBehaviour
 				//ModeName
 				int modType =  UserDataManager.Instance.GetGameMode();
 				
-				if(modType == 1){
+				if(modType == Constants.GAME_STORY_MODE){
 					Application.LoadLevel("StroyMode");
 				} else {
 					Application.LoadLevel("FreeMode");
@@ -1065,7 +1065,7 @@ public class CafeManager : MonoBehaviour
 			scoreCount++;
 			// The combo display and counter grow through the 40th regular order; the final order
 			// (count 41) does not raise the combo.
-			if(currentCount <= 40){
+			if(currentCount <= maxCount){
 				ui.UpdateCombo (++comboCount);
 			}
 			// During fever each correct answer scores double (feverScore) and does not add to
@@ -1082,7 +1082,7 @@ public class CafeManager : MonoBehaviour
 			// Fever starts once, at exactly 15 correct answers counted outside fever, and not
 			// after the regular orders are used up. feverCount is reset by a miss in Shake and by
 			// FeverEnd.
-			if (isFeverCheck == false && feverCount == 15 && currentCount < 40) {
+			if (isFeverCheck == false && feverCount == 15 && currentCount < maxCount) {
 				isFeverCheck = true;
 				StartCoroutine ("feverAnimation");
 			}
