@@ -56,7 +56,7 @@ public class CatchRoachGameManager : MonoBehaviour {
             {
                 // Mode 1 returns to the story scene; any other value returns to the free scene.
                 int gameMode = Singleton<UserDataManager>.Instance.GetGameMode();
-                if (gameMode == 1)
+                if (gameMode == Constants.GAME_STORY_MODE)
                 { //스토리형
 					Application.LoadLevel("StroyMode");
                 }

@@ -161,7 +161,7 @@ public class ColoredPaperManager : MonoBehaviour {
         if(Application.platform == RuntimePlatform.Android && Input.GetKeyDown(KeyCode.Escape))
         {
             int gameMode = Singleton<UserDataManager>.Instance.GetGameMode();
-            if(gameMode == 1)
+            if(gameMode == Constants.GAME_STORY_MODE)
                 Application.LoadLevel("StroyMode");
             else
                 Application.LoadLevel("FreeMode");

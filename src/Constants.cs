@@ -51,15 +51,13 @@ public class Constants  {
 	}
 
 	/// <summary>
-	/// The free-mode selector writes both GAME_FREE_MODE (2) and TIME_GAME_MODE (1) into the same
-	/// gameType field, so these two groups of values overlap.
+	/// The game modes TitleManager stores: story or free.
 	/// </summary>
 	public const int GAME_STORY_MODE = 1;
 	public const int GAME_FREE_MODE = 2;
 	
 	/// <summary>
-	/// These share the values 1 and 2 with the story/free mode ids, so gameType alone cannot tell
-	/// the two groups apart.
+	/// The gameType the stage selectors store: a stage scored in seconds or in points.
 	/// </summary>
 	public const int TIME_GAME_MODE = 1;
 	public const int TIMING_GAME_MODE = 2;

@@ -168,7 +168,7 @@ public class EyeTestManager : MonoBehaviour
             {
                 int gameMode = UserDataManager.Instance.GetGameMode();
                 // Game mode 1 returns to the story menu; any other mode returns to the free menu.
-                if (gameMode == 1)
+                if (gameMode == Constants.GAME_STORY_MODE)
                 {
                     Application.LoadLevel("StroyMode");
                     

@@ -220,7 +220,7 @@ public class FishCuttingManager : MonoBehaviour {
 	void Update () {
 		if(Application.platform == RuntimePlatform.Android && Input.GetKeyDown(KeyCode.Escape)){
 			int gameMode = Singleton<UserDataManager>.Instance.GetGameMode();
-			if(gameMode == 1){
+			if(gameMode == Constants.GAME_STORY_MODE){
 				Application.LoadLevel("StroyMode");
 			}else{
 				Application.LoadLevel("FreeMode");

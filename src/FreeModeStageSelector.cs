@@ -122,7 +122,7 @@ public class FreeModeStageSelector : MonoBehaviour
 	private void OpenHotdogGame(){
 		PlaySound((int)MODESOUND.SELECT);
 		Singleton<UserDataManager>.Instance.currentStage = 1;
-		Singleton<UserDataManager>.Instance.gameType =Constants.GAME_FREE_MODE;
+		Singleton<UserDataManager>.Instance.gameType =Constants.TIMING_GAME_MODE;
 		Application.LoadLevel("ExplainScene");
 	}
 	private void OpenEyeTestGame(){
@@ -134,13 +134,13 @@ public class FreeModeStageSelector : MonoBehaviour
 	private void OpenOdangGame(){
 		PlaySound((int)MODESOUND.SELECT);
 		Singleton<UserDataManager>.Instance.currentStage = 3;
-	    Singleton<UserDataManager>.Instance.gameType =Constants.GAME_FREE_MODE;
+	    Singleton<UserDataManager>.Instance.gameType =Constants.TIMING_GAME_MODE;
 		Application.LoadLevel("ExplainScene");
 	}
 	private void catchRoachGame(){
 		PlaySound((int)MODESOUND.SELECT);
 		Singleton<UserDataManager>.Instance.currentStage = 4 ;
-		Singleton<UserDataManager>.Instance.gameType =Constants.GAME_FREE_MODE;
+		Singleton<UserDataManager>.Instance.gameType =Constants.TIMING_GAME_MODE;
 		Application.LoadLevel("ExplainScene");
 	}
 	private void OpenVirusKillGame(){
@@ -170,7 +170,7 @@ public class FreeModeStageSelector : MonoBehaviour
 	private void matchActionGame(){
 		PlaySound((int)MODESOUND.SELECT);
 		Singleton<UserDataManager>.Instance.currentStage = 9;
-		Singleton<UserDataManager>.Instance.gameType =Constants.GAME_FREE_MODE;
+		Singleton<UserDataManager>.Instance.gameType =Constants.TIMING_GAME_MODE;
 		Application.LoadLevel("ExplainScene");
 	}
 	private void CafeSceneGame(){

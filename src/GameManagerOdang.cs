@@ -171,7 +171,7 @@ public class GameManagerOdang : MonoBehaviour
 			{
 				// Game mode 1 goes back to story selection; any other value goes to free mode.
 				int gameMode = Singleton<UserDataManager>.Instance.GetGameMode();
-				if (gameMode == 1)
+				if (gameMode == Constants.GAME_STORY_MODE)
 				{
 					Application.LoadLevel("StroyMode");
 				}

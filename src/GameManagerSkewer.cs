@@ -169,7 +169,7 @@ public class GameManagerSkewer : MonoBehaviour
                     int mode = Singleton<UserDataManager>.Instance.GetGameMode();
                     // Mode 1 returns to the story scene; any other mode returns to the free mode
                     // scene.
-                    if (mode == 1)
+                    if (mode == Constants.GAME_STORY_MODE)
                         Application.LoadLevel("StroyMode");
                     else
                         Application.LoadLevel("FreeMode");

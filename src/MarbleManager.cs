@@ -171,7 +171,7 @@ public class MarbleManager : MonoBehaviour
             if (Input.GetKeyDown(KeyCode.Escape))
             {
                 int gameMode = Singleton<UserDataManager>.Instance.GetGameMode();
-                if (gameMode == 1)
+                if (gameMode == Constants.GAME_STORY_MODE)
                 {
                     Application.LoadLevel( "StroyMode" );
                 }

@@ -108,7 +108,7 @@ public class ResultSceneManager : MonoBehaviour
 			if (Input.GetKeyDown (KeyCode.Escape)) {
 				if (isAnimation) {
 					int gameMode = Singleton<UserDataManager>.Instance.GetGameMode ();
-					if (gameMode == 1) {
+					if (gameMode == Constants.GAME_STORY_MODE) {
 						Application.LoadLevel ("StroyMode");
 					} else {
 						Application.LoadLevel ("FreeMode");
@@ -123,7 +123,7 @@ public class ResultSceneManager : MonoBehaviour
 		gameType = Singleton<UserDataManager>.Instance.gameType;
 		// gameType 1 is a time-based stage and anything else is point-based; MoveStage in
 		// StageSelector sets this value per stage.
-		if (gameType == 1) {
+		if (gameType == Constants.TIME_GAME_MODE) {
 			gameResultType.spriteName = "score_sec_text";
 		} else {
 			gameResultType.spriteName = "score_point_text";
@@ -169,7 +169,7 @@ public class ResultSceneManager : MonoBehaviour
 				Debug.Log("break;"); 
 				isChange = false; 
 				Debug.Log(gameType + " gameType");
-				if(gameType == 1){
+				if(gameType == Constants.TIME_GAME_MODE){
 					// Time stages show two decimals with a comma separator, so 12.5 appears as
 					// "12,50".
 					gameResultLabel.text = string.Format("{0:F2}", Singleton<UserDataManager>.Instance.gameTime).Replace(".",",");

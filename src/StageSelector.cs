@@ -170,43 +170,43 @@ public class StageSelector : MonoBehaviour
 		switch(idx){
 		case 1:
 			Application.LoadLevel("ExplainScene");
-			Singleton<UserDataManager>.Instance.gameType = 2;
+			Singleton<UserDataManager>.Instance.gameType = Constants.TIMING_GAME_MODE;
 			break;
 		case 2:
 			Application.LoadLevel("ExplainScene");
-			Singleton<UserDataManager>.Instance.gameType = 1;
+			Singleton<UserDataManager>.Instance.gameType = Constants.TIME_GAME_MODE;
 			break;
 		case 3:
 			Application.LoadLevel("ExplainScene");
-			Singleton<UserDataManager>.Instance.gameType = 2;
+			Singleton<UserDataManager>.Instance.gameType = Constants.TIMING_GAME_MODE;
 			break;
 		case 4:
 			Application.LoadLevel("ExplainScene");
-			Singleton<UserDataManager>.Instance.gameType = 2;
+			Singleton<UserDataManager>.Instance.gameType = Constants.TIMING_GAME_MODE;
 			break;
 		case 5:
 			Application.LoadLevel("ExplainScene");
-			Singleton<UserDataManager>.Instance.gameType = 1;
+			Singleton<UserDataManager>.Instance.gameType = Constants.TIME_GAME_MODE;
 			break;
 		case 6:
 			Application.LoadLevel("ExplainScene");
-			Singleton<UserDataManager>.Instance.gameType = 1;
+			Singleton<UserDataManager>.Instance.gameType = Constants.TIME_GAME_MODE;
 			break;
 		case 7:
 			Application.LoadLevel("ExplainScene");
-			Singleton<UserDataManager>.Instance.gameType = 1;
+			Singleton<UserDataManager>.Instance.gameType = Constants.TIME_GAME_MODE;
 			break;
 		case 8:
 			Application.LoadLevel("ExplainScene");
-			Singleton<UserDataManager>.Instance.gameType = 1;
+			Singleton<UserDataManager>.Instance.gameType = Constants.TIME_GAME_MODE;
 			break;
 		case 9:
 			Application.LoadLevel("ExplainScene");
-			Singleton<UserDataManager>.Instance.gameType = 2;
+			Singleton<UserDataManager>.Instance.gameType = Constants.TIMING_GAME_MODE;
 			break;
 		case 10:
 			Application.LoadLevel("ExplainScene");
-			Singleton<UserDataManager>.Instance.gameType = 1;
+			Singleton<UserDataManager>.Instance.gameType = Constants.TIME_GAME_MODE;
 			break;
 		}
 	}

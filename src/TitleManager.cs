@@ -127,7 +127,7 @@ public class TitleManager : MonoBehaviour {
         {
             PlaySound((int)TITLESOUND.MENU);
             // Mode 1 is story, 2 is free.
-            Singleton<UserDataManager>.Instance.SetGameMode(1);
+            Singleton<UserDataManager>.Instance.SetGameMode(Constants.GAME_STORY_MODE);
             // Stops the title background before the scene switch.
             PlayBGStop();
             Application.LoadLevel("StroyMode");
@@ -146,7 +146,7 @@ public class TitleManager : MonoBehaviour {
         if (!setting.enabled)
         {
             PlaySound((int)TITLESOUND.MENU);
-            Singleton<UserDataManager>.Instance.SetGameMode(2);
+            Singleton<UserDataManager>.Instance.SetGameMode(Constants.GAME_FREE_MODE);
             PlayBGStop();
             Application.LoadLevel("FreeMode");
         }
