@@ -39,7 +39,7 @@ public class ExplainSceneManager : MonoBehaviour
 	private string currentLanguage = string.Empty;
 	private bool isEx;
 	private bool isbgEx;
-	private bool isTest;
+	private bool isLanguagePending;
 	private bool isNextEX;
 	void Start(){
 		Init();
@@ -48,8 +48,8 @@ public class ExplainSceneManager : MonoBehaviour
 
 	void Update () 
 	{ 
-		if(isTest){
-			isTest = false;
+		if(isLanguagePending){
+			isLanguagePending = false;
 			Localization.language = currentLanguage;
 		}
 		// isEx is set by the second tap. Setting the language here makes the labels pick up the
@@ -202,7 +202,7 @@ public class ExplainSceneManager : MonoBehaviour
 			currentLanguage = "Korean";
 		}
 		// Update applies currentLanguage on the next frame.
-		isTest = true;
+		isLanguagePending = true;
 	}
 	/// <summary>
 	/// The scene-name mapping must stay the same as the tap switch in Update.
