@@ -297,8 +297,7 @@ public class LoginSceneManager : MonoBehaviour {
 		// to that one friend, with the score in the data payload.
 		if (gameScore == 0  || friendID == null)
 		{
-			FacebookDelegate facebookDelegate = this.appRequestCallback;
-			FB.AppRequest(message:"Friend Smash is smashing! Check it out.", title:"Play Friend Smash with me!", callback:facebookDelegate);
+			FB.AppRequest(message:"Friend Smash is smashing! Check it out.", title:"Play Friend Smash with me!", callback:this.appRequestCallback);
 
 		}
 		else
