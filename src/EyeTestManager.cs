@@ -361,8 +361,8 @@ public class EyeTestManager : MonoBehaviour
         numberBgObj.AddComponent<SpriteRenderer>();
         numberBgObj.GetComponent<SpriteRenderer>().sprite = numberBgSprite;
 
-        UILabel test = nguiBg.GetComponentInChildren<UILabel>();
-        test.enabled = false;
+        UILabel nguiBgLabel = nguiBg.GetComponentInChildren<UILabel>();
+        nguiBgLabel.enabled = false;
     }
 
     void InitFever()

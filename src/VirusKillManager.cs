@@ -215,8 +215,8 @@ public class VirusKillManager : MonoBehaviour
 	void Init ()
 	{
 		nguiBg = NGUITools.AddChild (gamePanel, nguiBgPrefab);
-		UILabel uinew = nguiBg.GetComponentInChildren<UILabel>();
-		uinew.enabled = false;
+		UILabel nguiBgLabel = nguiBg.GetComponentInChildren<UILabel>();
+		nguiBgLabel.enabled = false;
 		finishCountLabel.text = "x " + finishCount;
 		
 		listStar.Add ("star_01");
