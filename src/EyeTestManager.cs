@@ -375,8 +375,8 @@ public class EyeTestManager : MonoBehaviour
 
         // Fever and score sprites are found by name in the background prefab. A sprite with a
         // different name leaves its field null.
-        UISprite[] iterator = nguiBg.GetComponentsInChildren<UISprite>();
-        foreach (UISprite sprite in iterator)
+        UISprite[] sprites = nguiBg.GetComponentsInChildren<UISprite>();
+        foreach (UISprite sprite in sprites)
         {
 
             if (sprite.name == "Fever_Left")
@@ -419,8 +419,8 @@ public class EyeTestManager : MonoBehaviour
         finishObj.transform.localPosition = new Vector3(0, -400, 100);
         finishObj.transform.localScale = new Vector3(0.8f, 0.8f, 1f);
 
-        UISprite[] iterator = finishObj.GetComponentsInChildren<UISprite>();
-        foreach (UISprite sprite in iterator)
+        UISprite[] sprites = finishObj.GetComponentsInChildren<UISprite>();
+        foreach (UISprite sprite in sprites)
         {
 
             if (sprite.name == "Button")

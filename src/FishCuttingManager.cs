@@ -412,9 +412,9 @@ public class FishCuttingManager : MonoBehaviour {
 		listEffectStar.Add("fever_05");
 		listEffectStar.Add("fever_06");
 		
-		UISprite[] ss = nguiBg.GetComponentsInChildren<UISprite>();
+		UISprite[] bgSprites = nguiBg.GetComponentsInChildren<UISprite>();
 		
-		foreach(UISprite sprite in ss){
+		foreach(UISprite sprite in bgSprites){
 			if(sprite.name == "Fever_Left"){
 				barLeft = sprite;
 			}else if(sprite.name == "Fever_Right"){

@@ -302,9 +302,9 @@ public class GameManagerSkewer : MonoBehaviour
             int selectNumber = UnityEngine.Random.Range(0, arraySet.Length);
             GameObject copyObj = Instantiate(arraySet[selectNumber]) as GameObject;
 			
-            SpriteRenderer[] tempTransforms = copyObj.GetComponentsInChildren<SpriteRenderer>();
+            SpriteRenderer[] spriteRenderers = copyObj.GetComponentsInChildren<SpriteRenderer>();
 			
-            foreach (SpriteRenderer child in tempTransforms)
+            foreach (SpriteRenderer child in spriteRenderers)
             {
                 // Random.Range with int bounds excludes the upper bound, so type is 0..11, every
                 // slot of the 12-slot array.
@@ -338,8 +338,8 @@ public class GameManagerSkewer : MonoBehaviour
         finishObj.transform.localPosition = new Vector3(0f, -400f, 100f);
         finishObj.transform.localScale = new Vector3(0.8f, 0.8f, 1f);
 
-        UISprite[] tempTransforms = finishObj.GetComponentsInChildren<UISprite>();
-        foreach (UISprite child in tempTransforms)
+        UISprite[] finishSprites = finishObj.GetComponentsInChildren<UISprite>();
+        foreach (UISprite child in finishSprites)
         {
             if (child.name == "Button")
             {

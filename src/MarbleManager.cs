@@ -275,9 +275,9 @@ public class MarbleManager : MonoBehaviour
         {
             if (sprite.name == "Button")
             {
-                UIButtonMessage temp = sprite.GetComponent<UIButtonMessage>();
-                temp.target = gameObject;
-                temp.functionName = "FinishButtonClick";
+                UIButtonMessage buttonMessage = sprite.GetComponent<UIButtonMessage>();
+                buttonMessage.target = gameObject;
+                buttonMessage.functionName = "FinishButtonClick";
             }
             else if (sprite.name == "Border")
             {
