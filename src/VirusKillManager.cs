@@ -430,8 +430,8 @@ public class VirusKillManager : MonoBehaviour
 			
 			// Random.Range with int arguments excludes the upper bound, so values run from 0 to 2;
 			// the king is never rolled here, only placed by monsterRefresh.
-			int ramdom = Random.Range (0, VirusKillManager.MONSTER_CLOR_MAX_COUNT);
-			monsters.Add (makeMonster (objMonster, ramdom));
+			int type = Random.Range (0, VirusKillManager.MONSTER_CLOR_MAX_COUNT);
+			monsters.Add (makeMonster (objMonster, type));
 			effects.Add (objEffect);
 		}
 		
